@@ -1,0 +1,11 @@
+namespace Dax.Analyzer
+{
+    /// <summary>
+    /// Selects which expression of a calculation item is meant.
+    /// </summary>
+    public enum CalcItemExpression
+    {
+        Calculation,
+        FormatString
+    }
+}

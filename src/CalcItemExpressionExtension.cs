@@ -1,0 +1,15 @@
+using Microsoft.AnalysisServices.Tabular;
+
+namespace Dax.Analyzer;
+
+internal static class CalcItemExpressionExtension {
+    /// <summary>
+    /// Any value other than Expression maps to the format string property.
+    /// </summary>
+    public static DaxProperty ToDaxProperty(this CalcItemExpression value) {
+        return value switch {
+            CalcItemExpression.Expression => DaxProperty.CalculationItemExpression,
+            _ => DaxProperty.CalculationItemFormatStringExpression
+        };
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dax.Analyzer
+{
+    /// <summary>
+    /// Names the DAX expression a partition can hold.
+    /// </summary>
+    public enum PartitionExpression
+    {
+        DataCoverageDefinition
+    }
+}
