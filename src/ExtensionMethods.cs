@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Dax.Analyzer.Ast;
-using Dax.Analyzer.Exceptions;
-using Dax.Analyzer.Lib;
 using Dax.Analyzer.Parser;
 using Antlr4.Runtime;
 using Microsoft.AnalysisServices;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dax.Analyzer.Ast;
-using Dax.Analyzer.FunctionInfo.Enums;
 using Dax.Analyzer.Parser;
 using Microsoft.AnalysisServices.Tabular;
 

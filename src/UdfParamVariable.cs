@@ -3,14 +3,11 @@ using Dax.Analyzer.Ast;
 using Dax.Analyzer.Ast.Visitor;
 using Dax.Analyzer.Internal;
 using DaxParser = Dax.Analyzer.Internal.DaxParser;
-using Dax.Analyzer.Model;
 using Dax.Analyzer.Parser;
 using DaxParserBase = Dax.Analyzer.Internal.DaxParserBase;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using Dax.Analyzer.Functions;
-using Dax.Analyzer.Ast.Utils;
 using Antlr4.Runtime;
 using static Dax.Analyzer.Parser.DaxResult;
 

@@ -1,10 +1,6 @@
 using Dax.Analyzer.Ast;
-using Dax.Analyzer.Ast.Comments;
-using Dax.Analyzer.Ast.Utils;
 using Dax.Analyzer.Ast.Visitor;
-using Dax.Analyzer.Functions;
 using Dax.Analyzer.Internal;
-using Dax.Analyzer.Model;
 using Dax.Analyzer.Parser;
 using DaxParser = Dax.Analyzer.Internal.DaxParser;
 using DaxParserBase = Dax.Analyzer.Internal.DaxParserBase;

@@ -1,7 +1,5 @@
 using Antlr4.Runtime;
 using Dax.Analyzer.Ast.Visitor;
-using Dax.Analyzer.Model;
-using Dax.ViewModel;
 
 namespace Dax.Analyzer.Ast;
 

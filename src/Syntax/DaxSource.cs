@@ -1,4 +1,3 @@
-using Dax.Metadata;
 
 namespace Dax.Analyzer.Syntax;
 

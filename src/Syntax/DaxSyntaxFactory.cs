@@ -1,5 +1,4 @@
 using Dax.Analyzer.Ast;
-using Dax.Metadata;
 using Microsoft.AnalysisServices.Tabular;
 using System.Globalization;
 

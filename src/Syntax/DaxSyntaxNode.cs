@@ -1,5 +1,4 @@
 using Dax.Analyzer.Ast;
-using Dax.Metadata;
 using System.Collections.Immutable;
 using System.Text;
 
