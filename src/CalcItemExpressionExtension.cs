@@ -8,7 +8,7 @@ internal static class CalcItemExpressionExtension {
     /// </summary>
     public static DaxProperty ToDaxProperty(this CalcItemExpression value) {
         return value switch {
-            CalcItemExpression.Expression => DaxProperty.CalculationItemExpression,
+            CalcItemExpression.Calculation => DaxProperty.CalculationItemExpression,
             _ => DaxProperty.CalculationItemFormatStringExpression
         };
     }

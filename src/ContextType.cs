@@ -7,6 +7,8 @@ namespace Dax.Analyzer
     {
         Row,
         Filter,
-        Transition
+        Transition,
+        FilterClear,
+        VariableScope
     }
 }

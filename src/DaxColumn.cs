@@ -236,7 +236,7 @@ public class DaxColumn
     /// Columns match for a join by comparable name, case-insensitively. Otherwise they match when
     /// they share a bare name and data type and neither has a table name.
     /// </summary>
-    internal bool SameForJoin(DaxColumn other) => EqualsI(other.GetComparableName(), GetComparableName()) || EqualsI(other.Name, Name) && other.DataType == DataType && other.ExtensionColumnTableName == null && ExtensionColumnTableName == null;
+    internal bool SameForJoin(DaxColumn other) => other.GetComparableName().EqualsI(GetComparableName()) || other.Name.EqualsI(Name) && other.DataType == DataType && other.ExtensionColumnTableName == null && ExtensionColumnTableName == null;
 
     internal DaxColumn Clone(bool removeLineage = false, DataType newDataType = DataType.Automatic)
     {

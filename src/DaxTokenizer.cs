@@ -22,7 +22,7 @@ public static class DaxTokenizer
     {
         // Only US and DE are distinguished, so the source locale is assumed to be the opposite of
         // the target; any non-US target is treated as converting from US.
-        var originalLocale = targetLocale == DaxLocale.US ? DaxLocale.DE : DaxLocale.US;
+        var originalLocale = targetLocale == DaxLocale.US ? DaxLocale.NonUS : DaxLocale.US;
         var tokens = AstHelper.Tokenize(dax, originalLocale, true);
         var sb = new System.Text.StringBuilder();
         int copiedIndex = 0;

@@ -194,7 +194,7 @@ public static class EvaluationContextHelper
     /// </summary>
     public static bool FindColumn(this IEnumerable<AbstractContext> contexts, string tableName, string columnName, out DaxColumn column)
     {
-        column = contexts.FindColumn(tableName, columnName, out _);
+        column = contexts.FindColumn(tableName, columnName, out FindColumnErrorType _);
         return column != null;
     }
     public static bool HasColumn(this IEnumerable<AbstractContext> contexts, string tableName, string columnName, out FindColumnErrorType errorType)

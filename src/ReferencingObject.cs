@@ -184,6 +184,7 @@ public class ReferencingObject
             default: throw new ArgumentException();
         }
     }
+    public ReferencingObject(KPI kpi, KpiProperty kpiProperty) : this(kpi.Measure, (DaxProperty)kpiProperty) { }
     public override string ToString() => Description;
     public ReferencingObject(Function function)
     {

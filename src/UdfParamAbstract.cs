@@ -161,7 +161,7 @@ public class UdfParamAbstract : DaxVariable
         DaxBaseNode defaultExpr, ParserRuleContext cst)
     {
         var validation = UdfInvocationNode.ValidateUdfArg(defaultExpr, spec);
-        if (validation.Status is UdfArgStatus.Valid)
+        if (validation.Status is ValidationStatus.Valid)
         {
             return;
         }
@@ -285,7 +285,7 @@ public class UdfParamAbstract : DaxVariable
             DaxParser.TABLE       => ParamType.Table,
             DaxParser.SCALAR      => ParamType.Scalar,
             DaxParser.ANYREF      => ParamType.AnyRef,
-            DaxParser.COLUMN      => ParamType.ColumnRef,
+            DaxParser.COLUMNREF   => ParamType.ColumnRef,
             DaxParser.TABLEREF    => ParamType.TableRef,
             DaxParser.CALENDARREF => ParamType.CalendarRef,
             DaxParser.MEASUREREF  => ParamType.MeasureRef,

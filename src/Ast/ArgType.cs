@@ -51,6 +51,7 @@ namespace Dax.Analyzer.Ast
             | DataType | PathItemType | DateTruncation
             | DateExtension,
         DatesOrCalendarRef = DateFilter | CalendarRef,
-        ColumnOrCalendarRef = ColumnRef | CalendarRef
+        ColumnOrCalendarRef = ColumnRef | CalendarRef,
+        Modifier = NoTypeInfo | AllowBlank
     }
 }

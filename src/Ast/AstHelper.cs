@@ -340,7 +340,7 @@ namespace Dax.Analyzer.Ast
 			return new SemanticAnalysis(model, result, visitor.References);
 		}
 
-		internal static SemanticAnalysis AnalyzeMeasure(Measure measure, IDependencyResolver dependencyResolver, AnalyzerSettings settings, EvaluationContext initialContext)
+		internal static SemanticAnalysis AnalyzeMeasure(this Measure measure, IDependencyResolver dependencyResolver, AnalyzerSettings settings, EvaluationContext initialContext)
 		{
 			var dax = measure.Expression;
 			return ScalarCheck(
@@ -348,7 +348,7 @@ namespace Dax.Analyzer.Ast
 				dax, settings);
 		}
 
-		internal static SemanticAnalysis AnalyzeMeasureFormatString(Measure measure, IDependencyResolver dependencyResolver, AnalyzerSettings settings, EvaluationContext initialContext)
+		internal static SemanticAnalysis AnalyzeMeasureFormatString(this Measure measure, IDependencyResolver dependencyResolver, AnalyzerSettings settings, EvaluationContext initialContext)
 		{
 			var dax = measure.FormatStringDefinition?.Expression;
 			var ret = AnalyzeDax(measure.Model, dax, dependencyResolver, settings, true, measure.Table, initialContext);
@@ -358,7 +358,7 @@ namespace Dax.Analyzer.Ast
 			return ret;
 		}
 
-		internal static SemanticAnalysis AnalyzeKpiExpression(KPI kpi, KpiProperty kpiProperty, IDependencyResolver dependencyResolver, AnalyzerSettings settings, EvaluationContext initialContext)
+		internal static SemanticAnalysis AnalyzeKpiExpression(this KPI kpi, KpiProperty kpiProperty, IDependencyResolver dependencyResolver, AnalyzerSettings settings, EvaluationContext initialContext)
 		{
 			var dax = kpiProperty.GetDax(kpi);
 			return ScalarCheck(
@@ -366,7 +366,7 @@ namespace Dax.Analyzer.Ast
 				dax, settings);
 		}
 
-		internal static SemanticAnalysis AnalyzeCalculatedColumn(CalculatedColumn column, IDependencyResolver dependencyResolver, AnalyzerSettings settings,
+		internal static SemanticAnalysis AnalyzeCalculatedColumn(this CalculatedColumn column, IDependencyResolver dependencyResolver, AnalyzerSettings settings,
 			EventHandler<CalculatedColumnChangeEventArgs> calculatedColumnChange)
 		{
 			var dax = column.Expression;
@@ -444,7 +444,7 @@ namespace Dax.Analyzer.Ast
 		/// deleted, new output columns are created, and inferred names or types that differ are
 		/// updated.
 		/// </summary>
-		internal static SemanticAnalysis AnalyzeCalculatedTable(CalculatedPartitionSource partitionSource, IDependencyResolver dependencyResolver, AnalyzerSettings settings,
+		internal static SemanticAnalysis AnalyzeCalculatedTable(this CalculatedPartitionSource partitionSource, IDependencyResolver dependencyResolver, AnalyzerSettings settings,
 			EventHandler<CalculatedTableChangeEventArgs> calculatedTableChange)
 		{
 			var table = partitionSource.Partition.Table;
@@ -518,7 +518,7 @@ namespace Dax.Analyzer.Ast
 			return ret;
 		}
 
-		internal static SemanticAnalysis AnalyzeRole(TablePermission tablePermission, IDependencyResolver dependencyResolver, AnalyzerSettings settings)
+		internal static SemanticAnalysis AnalyzeRole(this TablePermission tablePermission, IDependencyResolver dependencyResolver, AnalyzerSettings settings)
 		{
 			var dax = tablePermission.FilterExpression;
 			return ScalarCheck(

@@ -23,7 +23,7 @@ public static class BinaryNodeHelper
         { DaxParser.POW, BinaryOperator.Power },
 
         { DaxParser.EQ, BinaryOperator.Eq },
-        { DaxParser.IN, BinaryOperator.StrictEq },
+        { DaxParser.STRICTEQ, BinaryOperator.StrictEq },
 
         { DaxParser.L, BinaryOperator.Lt },
         { DaxParser.G, BinaryOperator.Gt },

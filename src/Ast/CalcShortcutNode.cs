@@ -32,7 +32,7 @@ public class CalcShortcutNode : FunctionNodeBase<DaxParser.CalcShortcutExprConte
         // filter context, while argument 0 is visited inside it.
         for (int i = 1; i < Args.Length; i++)
         {
-            VisitFilterArg(i);
+            VisitFilterArg(i, true);
         }
 
         bool contextTransitionApplied = Visitor.PushContextTransition();

@@ -213,7 +213,7 @@ namespace Dax.Analyzer.Ast
 
                 if (Table != null)
                 {
-                    Visitor.PushRowContext(Visitor.RequestTable(Table), this);
+                    Visitor.PushRowContext(Visitor.RequestTable(Table, true), this);
                 }
                 else if(TableDeclaration != null)
                 {

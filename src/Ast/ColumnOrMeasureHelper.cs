@@ -108,7 +108,7 @@ internal static class ColumnOrMeasureHelper
 		{
 			// If we cannot find the table in the model, let's see first if it is in the evaluation context
 			// and if it is an extension column.
-			if (visitor.CurrentRuleType == EvaluationRuleType.None)
+			if (visitor.CurrentRuleType == EvaluationRuleType.Expression)
 			{
 				DaxColumn? column = visitor.EvaluationContext.FindColumn(tableName, objName, out FindColumnErrorType errorType);
 				if (column is not null)
@@ -245,7 +245,7 @@ internal static class ColumnOrMeasureHelper
 
 		// This is the last chance before the error: an evaluation-context column on a model table,
 		// checked only when no rule is active.
-		if (visitor.CurrentRuleType == EvaluationRuleType.None && visitor.EvaluationContext.FindColumn(tableName, objName, out DaxColumn refColumn))
+		if (visitor.CurrentRuleType == EvaluationRuleType.Expression && visitor.EvaluationContext.FindColumn(tableName, objName, out DaxColumn refColumn))
 			return visitor.CreateAndVisitAst(context, new ColumnRefNode(visitor, context, refColumn));
 
 		return Error(visitor, SemanticErrors.ColumnNotFoundOnTable, context, objName, tableName);

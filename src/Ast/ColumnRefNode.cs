@@ -78,11 +78,11 @@ namespace Dax.Analyzer.Ast
         {
             if (orgColumn is not null)
             {
-                if (visitor.CurrentRuleType == EvaluationRuleType.Default)
+                if (visitor.CurrentRuleType == EvaluationRuleType.Expression)
                 {
                     // In default rules a query-defined column with the same table and column name
                     // takes precedence over the model column.
-                    var daxColumn = EvaluationContextHelper.FindColumn(visitor.EvaluationContext, orgColumn.Table.Name, orgColumn.Name, out _);
+                    var daxColumn = EvaluationContextHelper.FindColumn(visitor.EvaluationContext, orgColumn.Table.Name, orgColumn.Name, out FindColumnErrorType _);
 
                     // Only a match without a model column redirects; a match that is the model
                     // column itself continues to the normal checks.
@@ -247,7 +247,7 @@ namespace Dax.Analyzer.Ast
 
                 // Columns outside the grouping table are only reported when related references are
                 // allowed; otherwise they pass silently.
-                if (rule.RelatedColumnRefs != RelatedColumnRefs.None)
+                if (rule.RelatedColumnRefs != RelatedColumnRefs.NotAllowed)
                 {
                     // Accepted if the column's table is in the grouping table's lineage or
                     // reachable through its expanded columns.

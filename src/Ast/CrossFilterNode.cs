@@ -33,12 +33,12 @@ public class CrossFilterNode : FunctionNode
 
         if (Function == DaxFunction.USERELATIONSHIP)
         {
-            AssertArgs(minArgs: 2, maxArgs: 2);
+            AssertArgs(2, 2);
         }
 
         if (Function == DaxFunction.CROSSFILTER)
         {
-            AssertArgs(minArgs: 3, maxArgs: 3);
+            AssertArgs(3, 3);
         }
 
         if (EvaluationRuleExtension.IsFilterRule(EvaluationRule) == false)
@@ -48,19 +48,19 @@ public class CrossFilterNode : FunctionNode
 
         // Column arguments are resolved with row context ignored. The PopRule below must stay
         // paired with this push.
-        visitor.PushRule(EvaluationRuleType.IgnoreRowContext, sticky: false, calendarRef: CalendarRef.NotAllowed);
+        visitor.PushRule(EvaluationRuleType.IgnoreRowContext);
 
         if (CstArgs.Count > 0)
         {
             // The column reference is resolved by GetFullyQualifiedColumn rather than by walking
             // its children.
-            VisitArg(0, walkChildren: false, createScope: true);
+            VisitArg(0);
             Column1 = GetFullyQualifiedColumn(visitor, CstArgs[0]);
         }
 
         if (CstArgs.Count > 1)
         {
-            VisitArg(1, walkChildren: false, createScope: true);
+            VisitArg(1);
             Column2 = GetFullyQualifiedColumn(visitor, CstArgs[1]);
         }
 
@@ -68,8 +68,8 @@ public class CrossFilterNode : FunctionNode
 
         if (Function == DaxFunction.CROSSFILTER && CstArgs.Count > 2)
         {
-            visitor.PushRule(EvaluationRuleType.Keyword, sticky: false, calendarRef: CalendarRef.NotAllowed);
-            VisitArg(2, walkChildren: false, createScope: true);
+            visitor.PushRule(EvaluationRuleType.Keyword);
+            VisitArg(2);
             visitor.PopRule();
         }
 
@@ -247,7 +247,7 @@ public class CrossFilterNode : FunctionNode
 
         Column col = table.Columns[columnName];
         // A reference is recorded only for a column that resolved.
-        visitor.AddReference(col, columnOrMeasure, stripIsAvailableInMdx: true);
+        visitor.AddReference(col, columnOrMeasure, true);
         return col;
     }
 }

@@ -1,6 +1,6 @@
 using Antlr4.Runtime;
 using Dax.Analyzer.Ast.Visitor;
-using Dax.Analyzer.Internal.DaxParser;
+using static Dax.Analyzer.Internal.DaxParser;
 using Dax.Analyzer.Parser;
 using Dax.Analyzer.Util;
 using Microsoft.AnalysisServices.Tabular;

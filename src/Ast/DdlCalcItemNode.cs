@@ -66,7 +66,7 @@ namespace Dax.Analyzer.Ast
 			{
 				foreach (DaxParser.DdlCalcItemPropertyContext property in properties)
 				{
-					DdlCalcItemPropertyNode calcItemProperty = Visitor.Visit<DdlCalcItemPropertyNode>(property);
+					DdlCalcItemPropertyNode calcItemProperty = Visitor.Visit<DaxParser.DdlCalcItemPropertyContext, DdlCalcItemPropertyNode>(property);
 					// A repeated property overwrites the earlier entry here, while the switch
 					// below still reports the duplicate.
 					Properties[calcItemProperty.PropertyToken] = calcItemProperty;

@@ -32,7 +32,7 @@ namespace Dax.Analyzer.Ast
 			// Visit objects
 			foreach (DaxParser.DdlObjDefinitionContext objDef in context.ddlObjDefinition().Where(objDef => objDef.Start.Type == 9))
 			{
-				DdlObjectNode objectNode = Visitor.Visit<DdlObjectNode>(objDef);
+				DdlObjectNode objectNode = Visitor.Visit<DaxParser.DdlObjDefinitionContext, DdlObjectNode>(objDef);
 				Objects.Add(objectNode);
 			}
 
@@ -44,11 +44,11 @@ namespace Dax.Analyzer.Ast
 				// Token type 12 starts a user function definition, which needs its own node type.
 				if (objDef.Start.Type == 12)
 				{
-					objectNode = Visitor.Visit<DdlUdfNode>(objDef);
+					objectNode = Visitor.Visit<DaxParser.DdlObjDefinitionContext, DdlUdfNode>(objDef);
 				}
 				else
 				{
-					objectNode = Visitor.Visit<DdlObjectNode>(objDef);
+					objectNode = Visitor.Visit<DaxParser.DdlObjDefinitionContext, DdlObjectNode>(objDef);
 				}
 				Objects.Add(objectNode);
 			}

@@ -118,8 +118,6 @@ public enum UnaryOperator { Not, Minus, Plus }
 /// </summary>
 internal enum ValidationStatus { Valid, ImplicitConversion, Invalid }
 
-public enum VisualCalcAxis { Rows, Columns, RowsColumns, ColumnsRows }
-
 public enum VisualCalculationMode { Agnostic, Visual, NonVisual }
 
 public enum VisualShapeAxis { Rows, Columns }

@@ -212,7 +212,7 @@ namespace Dax.Analyzer.Ast
                 if (param != null &&
                     param.PassByRef &&
                     param.ParamSpec != null &&
-                    (param.ParamSpec.Type == ParamType.Expr || param.ParamSpec.Type == ParamType.Scalar))
+                    (param.ParamSpec.Type == ParamType.AnyRef || param.ParamSpec.Type == ParamType.Scalar))
                 {
                     return param;
                 }
@@ -304,14 +304,14 @@ namespace Dax.Analyzer.Ast
             // A by-ref UDF parameter skips every check unless the expected type carries
             // ContainsKeyword. In that case it is still checked, because keywords cannot pass
             // through a parameter.
-            if (visitedArg is UdfParamPassByRefNode && !expectedArgType.HasFlag(ArgType.ContainsKeyword))
+            if (visitedArg is UdfParamPassByRefNode && (expectedArgType & ArgType.ContainsKeyword) == 0)
             {
                 return null;
             }
 
-            // Masks off ContainsKeyword and Modifier so the base kind matches a case. Any other
+            // Masks off the Modifier flags so the base kind matches a case. Any other
             // combined flags fall through to default and throw.
-            switch (expectedArgType & (~ArgType.ContainsKeyword & ~ArgType.Modifier))
+            switch (expectedArgType & ~ArgType.Modifier)
             {
                 case ArgType.ColumnRef:
                     if (!UdfTypeHelper.IsColumnRef(visitedArg))

@@ -151,7 +151,7 @@ public static class UdfTypeHelper
 	/// </summary>
 	public static bool IsColumnRef(this DaxBaseNode node)
 		=> node is ColumnRefNode
-			or UdfParamPassByRefNode { Param.ParamSpec.Type: ParamType.AnyRef or ParamType.ScalarExpr };
+			or UdfParamPassByRefNode { Param.ParamSpec.Type: ParamType.AnyRef or ParamType.Scalar };
 
 	/// <summary>
 	/// Determines whether the node references a column (directly or indirectly). If it does,
@@ -172,7 +172,7 @@ public static class UdfTypeHelper
 
 		// A ScalarExpr parameter is treated as a column. The column is built from the parameter,
 		// so it is never null on this path.
-		if (node is UdfParamPassByRefNode { Param.ParamSpec.Type: ParamType.AnyRef or ParamType.ScalarExpr })
+		if (node is UdfParamPassByRefNode { Param.ParamSpec.Type: ParamType.AnyRef or ParamType.Scalar })
 		{
 			column = new DaxColumn(((UdfParamPassByRefNode)node).Param);
 			return true;
@@ -204,7 +204,7 @@ public static class UdfTypeHelper
 
 		// The first two arguments are IsPhysical and IsQualified, both true for a parameter, in
 		// the same order as the ColumnRefNode branch.
-		if (node is UdfParamPassByRefNode { Param.ParamSpec.Type: ParamType.AnyRef or ParamType.ScalarExpr })
+		if (node is UdfParamPassByRefNode { Param.ParamSpec.Type: ParamType.AnyRef or ParamType.Scalar })
 		{
 			var prm = ((UdfParamPassByRefNode)node).Param;
 			return new(true, true, new(prm), ((UdfParamPassByRefNode)node).Result, ((UdfParamPassByRefNode)node).Context);

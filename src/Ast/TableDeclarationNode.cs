@@ -3,7 +3,8 @@ using System.Linq;
 using System.Collections.Generic;
 using Dax.Analyzer.Ast.Visitor;
 using Microsoft.AnalysisServices.Tabular;
-using Dax.Analyzer.Internal.DaxParser;
+using Dax.Analyzer.Internal;
+using static Dax.Analyzer.Internal.DaxParser;
 using Dax.Analyzer.Parser;
 
 namespace Dax.Analyzer.Ast

@@ -2,7 +2,8 @@ using System.Linq;
 using Antlr4.Runtime;
 using Microsoft.AnalysisServices.Tabular;
 using Dax.Analyzer.Ast.Visitor;
-using Dax.Analyzer.Internal.DaxParser;
+using Dax.Analyzer.Internal;
+using static Dax.Analyzer.Internal.DaxParser;
 using Dax.Analyzer.Util;
 using Dax.Analyzer.Parser;
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Dax.Analyzer.Ast.Visitor;
-using Dax.Analyzer.Internal.DaxParser;
+using Dax.Analyzer.Internal;
+using Dax.Analyzer.Parser;
+using static Dax.Analyzer.Internal.DaxParser;
 using Microsoft.AnalysisServices.Tabular;
 
 namespace Dax.Analyzer.Ast

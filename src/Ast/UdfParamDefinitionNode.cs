@@ -7,7 +7,7 @@ using Dax.Analyzer.Internal;
 using Dax.Analyzer.Parser;
 
 using static Dax.Analyzer.Internal.DaxParser;
-using static Dax.Analyzer.Ast.UdfParamAbstract;
+using static Dax.Analyzer.UdfParamAbstract;
 using static Dax.Analyzer.Parser.DaxResult;
 using System.Linq;
 using System;

@@ -6,17 +6,6 @@ using Microsoft.AnalysisServices.Tabular;
 
 namespace Dax.Analyzer.Ast;
 
-/// <summary>The operator types for a unary operation.</summary>
-public enum UnaryOperator
-{
-	/// <summary>Not. Negates the following boolean expression.</summary>
-	Not,
-	/// <summary>Positive. This is a scalar operator and has no effect on the result of any expression.</summary>
-	Positive,
-	/// <summary>Negate. Turns the following number's sign from positive to negative or the other way.</summary>
-	Negate,
-}
-
 /// <summary>Represents a DAX unary node in an <see cref="DaxParser"/>'s AST.</summary>
 [Localizable(false)]
 public class UnaryNode : DaxNode<DaxParser.UnaryExprContext>
@@ -50,8 +39,8 @@ public class UnaryNode : DaxNode<DaxParser.UnaryExprContext>
 
 		Operator =
 			context.op.Type == 22 ? UnaryOperator.Not :
-			context.op.Type == 133 ? UnaryOperator.Negate :
-			UnaryOperator.Positive;
+			context.op.Type == 134 ? UnaryOperator.Minus :
+			UnaryOperator.Plus;
 
 		if (operand == null)
 		{

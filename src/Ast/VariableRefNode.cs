@@ -86,7 +86,7 @@ public class VariableRefNode : LeafNode<DaxParser.TableOrVariableContext>
 		}
 
 		// If a subtype is specified, we can set our return type
-		if (udfParam.ParamSpec.SubType != ParamSubType.Unspecified)
+		if (udfParam.ParamSpec.SubType != ParamSubType.NotSpecified)
 		{
 			if (!udfParam.ParamSpec.SubType.TryGetDataType(out var subType))
 			{

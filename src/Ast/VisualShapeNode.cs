@@ -40,7 +40,7 @@ public class VisualShapeNode : DaxNode<DaxParser.VisualShapeDefinitionContext>
     {
         // This node is expected to sit under a table declaration, whose name is used in the error
         // messages.
-        var tableDeclaration = GetFirstAncestor<TableDeclarationNode>(true)!;
+        var tableDeclaration = this.GetFirstAncestor<TableDeclarationNode>(true)!;
 
         // Accept the axes
         foreach (var axisContext in context.visualShapeAxis())
@@ -144,7 +144,7 @@ public class VisualShapeAxisNode : DaxNode<DaxParser.VisualShapeAxisContext>
 
     internal override void Accept(DaxVisitor visitor, DaxParser.VisualShapeAxisContext context)
     {
-        var tableDeclaration = GetFirstAncestor<TableDeclarationNode>(true)!;
+        var tableDeclaration = this.GetFirstAncestor<TableDeclarationNode>(true)!;
 
         // Any axis that is not ROWS is treated as COLUMNS.
         Axis = context.ROWS() != null ? VisualShapeAxis.Rows : VisualShapeAxis.Columns;

@@ -370,7 +370,7 @@ internal static class DaxEmitter
             {
                 case DaxNumber number:
                     return !number.IsNegative;
-                case DaxBinary { Op: BinaryOperator.Multiply or BinaryOperator.Divide } binary:
+                case DaxBinary { Op: BinaryOperator.Mult or BinaryOperator.Div } binary:
                     return StartsWithUnsignedNumber(binary.Left);
                 case DaxBinary { Op: BinaryOperator.Power } power:
                     return power.Left is not DaxNumber && StartsWithUnsignedNumber(power.Left);
@@ -516,9 +516,9 @@ internal static class DaxEmitter
                 text.Append(" :");
                 if (spec.Type != ParamType.NotSpecified)
                     text.Append(' ').Append(spec.Type.GetName());
-                if (spec.SubType != ParamType.NotSpecified)
+                if (spec.SubType != ParamSubType.NotSpecified)
                     text.Append(' ').Append(spec.SubType.GetName());
-                if (spec.Kind != ParamKind.NotSpecified)
+                if (spec.Kind != EvalKind.NotSpecified)
                     text.Append(' ').Append(spec.Kind.GetName());
             }
 

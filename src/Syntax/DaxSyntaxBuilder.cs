@@ -459,15 +459,15 @@ internal static class DaxSyntaxBuilder
                 case DaxParser.TRUE:
                 case DaxParser.FALSE:
                     return new DaxBoolean(token.Type == DaxParser.TRUE);
-                case DaxParser.STRING:
+                case DaxParser.STRING_LITERAL:
                     return new DaxString(token.Text);
-                case DaxParser.INTEGER:
-                case DaxParser.DECIMAL:
+                case DaxParser.INTEGER_LITERAL:
+                case DaxParser.REAL_LITERAL:
                     // A decimal comma is written with a point, so "1,5" and "1.5" give the same
                     // number text.
                     string number = token.Text.Replace(',', '.');
                     return new DaxNumber(negated ? "-" + number : number);
-                case DaxParser.DATETIME:
+                case DaxParser.DATETIME_LITERAL:
                     // Only the three ISO shapes are accepted, with the invariant culture, so the
                     // result never depends on the machine's culture; any other date text stays
                     // atomic verbatim.

@@ -7,7 +7,7 @@ namespace Dax.Analyzer.Syntax;
 /// <summary>
 /// An immutable array with element-wise equality, for use as a member of records.
 /// </summary>
-[CollectionBuilder(typeof(EquatableArray), nameof(Create))]
+[CollectionBuilder(typeof(EquatableArray), nameof(EquatableArray.Create))]
 internal readonly struct EquatableArray<T> : IEquatable<EquatableArray<T>>, IReadOnlyList<T>
 {
     // A default (uninitialized) array reads as empty

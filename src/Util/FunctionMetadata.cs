@@ -39,5 +39,7 @@ namespace Dax.Analyzer.Util
         public bool Deprecated { get; set; }
         [JsonIgnore]
         public bool NotRecommended { get; set; }
+        [JsonIgnore]
+        public bool HasError { get; set; }
     }
 }

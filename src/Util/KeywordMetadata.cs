@@ -13,7 +13,7 @@ namespace Dax.Analyzer.Util
         /// <summary>
         /// Throws NullReferenceException if the token or its text is null.
         /// </summary>
-        public static bool IsReservedTableName(IToken token)
+        public static bool IsReservedTableName(this IToken token)
         {
             // Both sets compare case-insensitively. A token is treated as a reserved table name
             // only when its text is a reserved word and the text length equals the token's

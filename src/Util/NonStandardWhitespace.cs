@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Antlr4.Runtime;
+using Dax.Analyzer.Internal;
 using Dax.Analyzer.Parser;
 
 namespace Dax.Analyzer.Util;

@@ -660,7 +660,7 @@ internal class DaxVisitor : DaxParserBaseVisitor<DaxBaseNode>
                        CurrentNode.Parent is FunctionNode { Function: var function } && function != DaxFunction.ALLEXCEPT && ((FunctionNode)CurrentNode.Parent).IsFilterRemovalFunction());
     }
 
-    internal void AddReference(Microsoft.AnalysisServices.Tabular.Table table, ParserRuleContext context, bool fullyQualified)
+    internal void AddReference(Microsoft.AnalysisServices.Tabular.Table table, ParserRuleContext context, bool fullyQualified = false)
     {
         if (ExpansionDepth > 0 || CurrentNode.Parent is UdfParamPassByRefNode)
             return;
@@ -1421,7 +1421,7 @@ internal class DaxVisitor : DaxParserBaseVisitor<DaxBaseNode>
     }
 
     [Localizable(false)]
-    internal void PopContextTransition(FilterContext? modifiedFilterContext)
+    internal void PopContextTransition(FilterContext? modifiedFilterContext = null)
     {
         // Context transition is added to all expressions as needed in the caller expression so we don't need to search the full stack.
         if (EvaluationContext.Peek() is ContextTransition contextTransitionSource)

@@ -116,7 +116,7 @@ namespace Dax.Analyzer.Ast.Visitor
                 && visitor.QueryScopedColumns.Get(table, columnName, out ColumnDeclarationNode queryScopedColumn))
             {
                 // A query-scoped column is marked as a variable.
-                column = new VirtualColumn(new DaxColumn(queryScopedColumn, isVar: true));
+                column = new VirtualColumn(new DaxColumn(queryScopedColumn, typeInfoNeeded: true));
                 return true;
             }
 

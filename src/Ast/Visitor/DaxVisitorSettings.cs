@@ -26,7 +26,7 @@ namespace Dax.Analyzer.Ast.Visitor
 
         public ISemanticErrorHandler ErrorHandler { get; set; }
 
-        public ExpressionType ExpressionType { get; set; } = ExpressionType.Default;
+        public ExpressionType ExpressionType { get; set; } = ExpressionType.Object;
 
         public bool PreventDdlOverwrite { get; set; }
 

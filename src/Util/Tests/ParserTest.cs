@@ -35,7 +35,7 @@ namespace Dax.Analyzer.Util.Tests
         public string HomeTable { get; set; }
 
         [JsonConverter(typeof(StringEnumConverter))]
-        public ExpressionType ExpressionType{ get; set; } = ExpressionType.Unknown;
+        public ExpressionType ExpressionType{ get; set; } = ExpressionType.Object;
 
         public Node ParsedTree { get; set; }
 

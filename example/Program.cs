@@ -1,0 +1,52 @@
+// The example host: builds a small model through the TOM stand-in, analyses it with the library and
+// prints what comes back; a DAX expression on the command line is analysed as a measure of Sales.
+using Dax.Analyzer;
+using Microsoft.AnalysisServices.Tabular;
+
+var model = new Model();
+var sales = new Table { Name = "Sales" };
+var product = new Table { Name = "Product" };
+model.Tables.Add(sales);
+model.Tables.Add(product);
+sales.Columns.Add(new DataColumn { Name = "Amount", DataType = DataType.Double });
+sales.Columns.Add(new DataColumn { Name = "Qty", DataType = DataType.Int64 });
+sales.Columns.Add(new DataColumn { Name = "ProductKey", DataType = DataType.Int64 });
+sales.Columns.Add(new CalculatedColumn { Name = "Price", Expression = "DIVIDE(Sales[Amount], Sales[Qty])" });
+product.Columns.Add(new DataColumn { Name = "Key", DataType = DataType.Int64 });
+product.Columns.Add(new DataColumn { Name = "Color", DataType = DataType.String });
+model.Relationships.Add(new SingleColumnRelationship
+{
+    FromColumn = sales.Columns["ProductKey"], FromCardinality = RelationshipEndCardinality.Many,
+    ToColumn = product.Columns["Key"], ToCardinality = RelationshipEndCardinality.One
+});
+sales.Measures.Add(new Measure { Name = "Total", Expression = "SUM(Sales[Amount])" });
+sales.Measures.Add(new Measure { Name = "Red Total", Expression = "CALCULATE([Total], Product[Color] = \"Red\")" });
+sales.Measures.Add(new Measure { Name = "Broken", Expression = "SUM(Sales[Missing])" });
+
+var analyzer = new SemanticAnalyzer(model);
+analyzer.FullSemanticAnalysis(false);
+foreach (var (obj, analysis) in analyzer.SemanticAnalyses)
+{
+    Console.WriteLine($"{obj}: {obj.Dax}");
+    foreach (var message in analysis.Messages) Console.WriteLine($"  {message.Type}: {message.Message}");
+    foreach (var reference in analysis.References.Keys) Console.WriteLine($"  references {Describe(reference)}");
+}
+
+if (args.Length > 0)
+{
+    var measure = new Measure { Name = "Query", Expression = args[0] };
+    sales.Measures.Add(measure);
+    var analysis = analyzer.Analyze(new ReferencingObject(measure, DaxProperty.MeasureExpression));
+    Console.WriteLine($"{args[0]}");
+    foreach (var message in analysis.Messages) Console.WriteLine($"  {message.Type}: {message.Message}");
+    Console.WriteLine($"  result: {(analysis.EvaluationResult is null ? "none" : analysis.EvaluationResult.IsTable ? "table" : analysis.EvaluationResult.DataType.ToString())}");
+    foreach (var reference in analysis.References.Keys) Console.WriteLine($"  references {Describe(reference)}");
+}
+
+static string Describe(object o) => o switch
+{
+    Column c => $"column {c.Table.Name}[{c.Name}]",
+    Measure m => $"measure [{m.Name}]",
+    Table t => $"table {t.Name}",
+    _ => o.ToString()
+};

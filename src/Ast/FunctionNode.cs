@@ -1,0 +1,302 @@
+using Antlr4.Runtime;
+using Dax.Analyzer.Ast.Visitor;
+using Dax.Analyzer.Internal;
+using Dax.Analyzer.Parser;
+using Dax.Analyzer.Util;
+using Microsoft.AnalysisServices.Tabular;
+
+namespace Dax.Analyzer.Ast;
+
+/// <summary>
+/// A call of a built-in function, checked against its metadata: the argument count, the kind of
+/// each argument and the rule it is visited under, the row context an iterator gives its row
+/// arguments, and the filter arguments and context transition of CALCULATE-like functions.
+/// </summary>
+public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
+{
+    /// <summary>
+    /// What a parameter takes, read from its name where the metadata flags do not tell.
+    /// </summary>
+    private enum Kind { Value, Column, Table, TableOrColumn, Dates, Filter, Name }
+
+    /// <summary>
+    /// Keyword arguments, which the metadata does not describe.
+    /// </summary>
+    private static readonly Dictionary<(DaxFunction, int), ArgType> KeywordArgs = new()
+    {
+        { (DaxFunction.DATEADD, 2), ArgType.DateInterval },
+        { (DaxFunction.DATEADD, 3), ArgType.DateExtension },
+        { (DaxFunction.DATEADD, 4), ArgType.DateTruncation },
+        { (DaxFunction.DATESINPERIOD, 3), ArgType.DateInterval },
+        { (DaxFunction.DATEDIFF, 2), ArgType.TimeInterval },
+        { (DaxFunction.PARALLELPERIOD, 2), ArgType.ParallelPeriodInterval },
+        { (DaxFunction.CONVERT, 1), ArgType.DataType },
+        { (DaxFunction.PATHITEM, 2), ArgType.PathItemType },
+        { (DaxFunction.PATHITEMREVERSE, 2), ArgType.PathItemType },
+    };
+
+    internal override void Init(DaxVisitor visitor, DaxParser.FunctionExprContext context)
+    {
+        base.Init(visitor, context);
+        Function = context.Start.GetFunction();
+        InitArgsArray(context.tupleExpr());
+    }
+
+    internal override void Accept(DaxVisitor visitor, DaxParser.FunctionExprContext context)
+    {
+        if (!DaxMetadata.Functions.TryGetValue(Function, out var metadata))
+        {
+            InvalidFunction();
+            VisitChildren();
+            return;
+        }
+
+        if (metadata.AsVersion > visitor.Settings.AsVersion)
+            visitor.SemanticError(SemanticErrors.FunctionNotAvailable, context, FunctionName, visitor.Settings.AsVersion);
+        if (metadata.VisualCalculationOnly && !visitor.CheckCanUseVisualCalc())
+            visitor.SemanticError(SemanticErrors.VisualCalculationOnly, context, FunctionName);
+        if (Function is DaxFunction.SELECTEDMEASURE or DaxFunction.SELECTEDMEASURENAME or DaxFunction.SELECTEDMEASUREFORMATSTRING or DaxFunction.ISSELECTEDMEASURE
+            && !visitor.Settings.MeasureSelectionObject)
+            visitor.SemanticError(SemanticErrors.NoMeasureRefInContext, context, FunctionName);
+        if (!EvaluationRule.IsFilterRule() && (Function == DaxFunction.REMOVEFILTERS || ArgCount == 0 && Function is DaxFunction.ALL or DaxFunction.ALLSELECTED))
+            visitor.SemanticError(ArgCount == 0 ? SemanticErrors.InvalidTableFunctionWithNoParams : SemanticErrors.InvalidTableFunction, context, FunctionName);
+
+        var max = metadata.HasRepeatableParameters ? -1 : metadata.Parameters.Length;
+        AssertArgs(metadata.Parameters.Count(p => !p.Optional), max);
+        var count = max < 0 ? ArgCount : Math.Min(ArgCount, max);
+        var parameters = Enumerable.Range(0, count).Select(i => GetParameter(metadata, i)).ToArray();
+
+        // Filter arguments are evaluated outside the filter context they make and before the
+        // context transition.
+        var transition = metadata.Attributes.ContextTransition;
+        for (int i = 0; i < count; i++)
+        {
+            if (parameters[i] is { RowContext: false } p && GetKind(p) == Kind.Filter)
+                VisitFilterArg(i, true, allowNonVisual: Function == DaxFunction.SUMMARIZECOLUMNS);
+        }
+        var filters = Enumerable.Range(0, count).Where(i => Args[i] is not null).Select(i => Args[i]).ToList();
+        var pushedTransition = transition && visitor.PushContextTransition();
+        FilterContext? modifiedFilterContext = null;
+        var pushedFilterContext = transition && visitor.PushModifiedFilterContext(filters, out modifiedFilterContext);
+
+        DaxBaseNode? table = null;
+        for (int i = 0; i < count; i++)
+        {
+            if (Args[i] is null)
+                VisitParameter(metadata, parameters[i], i, ref table);
+        }
+
+        if (pushedFilterContext)
+            visitor.PopFilterContext();
+        if (pushedTransition)
+            visitor.PopContextTransition(modifiedFilterContext);
+
+        Result = metadata.Returns switch
+        {
+            ReturnValue.Table or ReturnValue.SingleColumnTable => GetTableResult(parameters),
+            ReturnValue.TableOrScalar => count > 0 ? Args[0].Result : DaxResult.UnknownScalar,
+            ReturnValue.None => DaxResult.UnknownScalar,
+            _ => GetScalarResult(metadata, count, transition)
+        };
+        if (this.IsFilterRemovalFunction() && EvaluationRule.IsFilterRule())
+            Result.FilterType = ResultFilterType.FilterRemoval;
+
+        if (Function == DaxFunction.TOPNSKIP && count > 2
+            && !TopnskipHelper.ValidTopnskipTableExpression(Args[2], Args[1] is not LiteralNode { Value: "0" }, false, out var message))
+            visitor.SemanticError(message, CstArgs[2]);
+    }
+
+    private void VisitParameter(FunctionMetadata metadata, ParameterMetadata? parameter, int i, ref DaxBaseNode? table)
+    {
+        if (parameter is null)
+        {
+            VisitArg(i);
+            return;
+        }
+
+        var kind = GetKind(parameter);
+        if (parameter.Iterator)
+        {
+            table = VisitIteratorArg(i, true);
+        }
+        else if (Function == DaxFunction.GROUPBY && i > 1 && IsNameArg(i - 1))
+        {
+            // GROUPBY's expressions aggregate over CURRENTGROUP().
+            Visitor.PushAggOverCurrentGroup(Args[0].Result);
+            var node = VisitArg(i);
+            Visitor.PopRule();
+            if (!(node is FunctionNode aggregation && aggregation.IsValidGroupByAggregationFunction() && aggregation.ArgCount > 0 && aggregation.Args[0].IsFunction(DaxFunction.CURRENTGROUP)))
+                Visitor.SemanticError(SemanticErrors.GroupByNotAggregation, CstArgs[i]);
+        }
+        else if (parameter.RowContext)
+        {
+            // Without an iterated table the row is that of an enclosing function.
+            if (table is null)
+                Visitor.PushRule(EvaluationRuleType.Expression, true);
+            else
+                Visitor.PushRowContext(table.Result, table);
+            VisitArg(i, parameter.Optional);
+            if (table is null)
+                Visitor.PopRule();
+            else
+                Visitor.PopRowContext();
+        }
+        else if (KeywordArgs.TryGetValue((Function, i), out var argType))
+        {
+            VisitKeywordArg(i, parameter.Optional);
+            ValidateArg(i, argType);
+        }
+        else if (kind == Kind.Name)
+        {
+            Visitor.PushRule(EvaluationRuleType.ColumnName);
+            VisitArg(i);
+            Visitor.PopRule();
+            if (Args[i] is not ColumnNameNode)
+                Visitor.SemanticError(SemanticErrors.ExpectedColumnName, CstArgs[i], FunctionName, i + 1);
+        }
+        else if (kind == Kind.Dates)
+        {
+            // Dates are a column, a one-column table or a predicate on a column, as in a filter.
+            VisitFilterArgInternal(i, calendarRefs: Visitor.Settings.AllowCalendarRefs ? CalendarRef.Allowed : CalendarRef.NotAllowed);
+            ValidateArg(i, ArgType.DatesOrCalendarRef);
+        }
+        else if (kind is Kind.Column or Kind.TableOrColumn)
+        {
+            // Columns passed as such need no row context.
+            Visitor.PushRule(Function == DaxFunction.RELATED ? EvaluationRuleType.Related : EvaluationRuleType.Aggregate);
+            VisitArg(i, parameter.Optional);
+            Visitor.PopRule();
+            if (kind == Kind.Column && !Args[i].IsBlank())
+                ValidateArg(i, ArgType.ColumnRef);
+        }
+        else if (kind == Kind.Table)
+        {
+            var node = VisitArg(i, parameter.Optional);
+            table ??= node;
+            if (!node.IsBlank())
+                ValidateArg(i, ArgType.TableExpr);
+        }
+        else if (CstArgs[i].IsKeyword())
+        {
+            VisitKeywordArg(i, parameter.Optional);
+        }
+        else
+        {
+            VisitArg(i, parameter.Optional);
+            if (metadata.ReturnsScalar() && !metadata.ReturnsTable())
+                ValidateArg(i, ArgType.Scalar);
+        }
+    }
+
+    /// <summary>
+    /// The parameter an argument stands for. Past the fixed parameters the repeatable ones are
+    /// taken in turn, except where the group holds a Name: there a string is a name, the argument
+    /// after a name is its expression, and others go by whether they are a column reference.
+    /// </summary>
+    private ParameterMetadata? GetParameter(FunctionMetadata metadata, int i)
+    {
+        var parameters = metadata.Parameters;
+        var first = Array.FindIndex(parameters, p => p.Repeatable);
+        if (first < 0 || i < first)
+            return i < parameters.Length ? parameters[i] : null;
+
+        var group = parameters.Skip(first).TakeWhile(p => p.Repeatable).ToArray();
+        // Parameters after the group, such as SWITCH's Else, take the last arguments when the
+        // groups before them are complete.
+        var trailing = parameters.Length - first - group.Length;
+        if (trailing > 0 && i >= ArgCount - trailing && (ArgCount - first - trailing) % group.Length == 0)
+            return parameters[parameters.Length - (ArgCount - i)];
+        var name = Array.FindIndex(group, p => GetKind(p) == Kind.Name);
+        if (name < 0)
+            return group[(i - first) % group.Length];
+        if (IsNameArg(i))
+            return group[name];
+        if (i > first && IsNameArg(i - 1) && name + 1 < group.Length)
+            return group[name + 1];
+        var column = CstArgs[i] is DaxParser.ColumnOrMeasureRefExprContext;
+        return group.FirstOrDefault(p => GetKind(p) != Kind.Name && (GetKind(p) == Kind.Column) == column) ?? group[Math.Min(name + 1, group.Length - 1)];
+    }
+
+    private bool IsNameArg(int i) => CstArgs[i] is DaxParser.LiteralExprContext { Start.Type: DaxParser.STRING_LITERAL };
+
+    private static Kind GetKind(ParameterMetadata parameter)
+    {
+        var name = parameter.Name ?? string.Empty;
+        var column = name.Contains("Column", StringComparison.OrdinalIgnoreCase);
+        var table = name.Contains("Table", StringComparison.OrdinalIgnoreCase);
+        return name.Equals("Name", StringComparison.OrdinalIgnoreCase) ? Kind.Name
+            : name.Equals("Dates", StringComparison.OrdinalIgnoreCase) ? Kind.Dates
+            : name.StartsWith("Filter", StringComparison.OrdinalIgnoreCase) ? Kind.Filter
+            : column && table ? Kind.TableOrColumn
+            : column ? Kind.Column
+            : table ? Kind.Table
+            : Kind.Value;
+    }
+
+    private DaxResult GetScalarResult(FunctionMetadata metadata, int count, bool transition)
+    {
+        if (DaxMetadata.IsAggregator(Function) && count > 0 && Args[0].IsColumn(out var column) && column is not null)
+        {
+            if (AggregateNodeHelper.DataTypeWarning(Function, column.DataType))
+                Visitor.Warning(Warnings.WrongAggregateInputType, this, FunctionName, column.DataType);
+            var dataType = AggregateNodeHelper.ReturnType(Function, column.DataType);
+            if (dataType != DataType.Unknown)
+                return DaxResult.ScalarFactory.FromType(dataType);
+        }
+
+        // CALCULATE gives what its expression gives, and RELATED or LOOKUPVALUE their column's type.
+        return count > 0 && (transition || metadata.Returns == ReturnValue.AnyScalar && Args[0].IsColumnRef())
+            ? DaxResult.ScalarFactory.FromType(Args[0].Result.DataType)
+            : DaxResult.ScalarFactory.FromType(metadata.Returns.DataTypeFromReturnValue());
+    }
+
+    /// <summary>
+    /// The columns of the table arguments, or of the column arguments where the function groups
+    /// by them, followed by the columns added by name and expression pairs.
+    /// </summary>
+    private DaxResult GetTableResult(ParameterMetadata?[] parameters)
+    {
+        if (Function == DaxFunction.CURRENTGROUP)
+        {
+            var rule = Visitor.EffectiveGroupByExpressionRule;
+            if (rule is null)
+                Visitor.SemanticError(SemanticErrors.CurrentGroupUsage, Context);
+            return rule is null ? DaxResult.UnknownTable : DaxResult.TableFactory.Table(rule.GroupingTable);
+        }
+
+        var grouping = Function is DaxFunction.SELECTCOLUMNS or DaxFunction.SUMMARIZE or DaxFunction.SUMMARIZECOLUMNS or DaxFunction.GROUPBY or DaxFunction.TREATAS;
+        var setFunction = Function is DaxFunction.UNION or DaxFunction.INTERSECT or DaxFunction.EXCEPT;
+        var tables = new List<DaxResult>();
+        var columns = new List<DaxColumn>();
+        var added = new List<DaxColumn>();
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            if (parameters[i] is not { } parameter || Args[i] is null)
+                continue;
+            var kind = GetKind(parameter);
+            if (kind == Kind.Name)
+            {
+                if (Args[i] is not ColumnNameNode name)
+                    continue;
+                if (i + 1 >= parameters.Length)
+                    Visitor.SemanticError(SemanticErrors.ColumnMustHaveExpression, CstArgs[i], name.ColumnName, FunctionName);
+                else if (added.Concat(columns).Concat(tables.SelectMany(t => t.Columns)).Any(c => c.Name.EqualsI(name.ColumnName)))
+                    Visitor.SemanticError(SemanticErrors.ColumnAlreadyExists, CstArgs[i], FunctionName, name.ColumnName);
+                else
+                    added.Add(new DaxColumn(name, Args[i + 1]));
+            }
+            else if (kind is Kind.Column or Kind.TableOrColumn or Kind.Dates && Args[i].IsColumn(out var column) && column is not null)
+                columns.Add(column);
+            else if (!grouping && Args[i].Result.IsTable && (parameter.Iterator || kind is Kind.Table or Kind.TableOrColumn || i == 0) && !(setFunction && tables.Count > 0))
+                tables.Add(Args[i].Result);
+        }
+
+        if (tables.Count == 0 && columns.Count == 0 && added.Count == 0)
+            return grouping ? DaxResult.TableFactory.Empty() : DaxResult.UnknownTable;
+        var result = tables.Count == 1 && columns.Count == 0
+            ? DaxResult.TableFactory.Table(tables[0])
+            : DaxResult.TableFactory.Columns(tables.SelectMany(t => t.Columns).Concat(columns));
+        result.Columns.AddRange(added);
+        return result;
+    }
+}

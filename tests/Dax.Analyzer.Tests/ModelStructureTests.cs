@@ -1,0 +1,79 @@
+using Dax.Analyzer.Ast;
+using Dax.Analyzer.Parser;
+using Dax.Analyzer.Util;
+using Microsoft.AnalysisServices.Tabular;
+
+namespace Dax.Analyzer.Tests;
+
+public class ModelStructureTests
+{
+    // Sales[ProductKey] many-to-one Product[ProductKey]
+    static (Model model, Table sales, Table product, SingleColumnRelationship rel) SalesProduct()
+    {
+        var model = new Model();
+        var sales = new Table { Name = "Sales" };
+        sales.Columns.Add(new DataColumn { Name = "ProductKey", DataType = DataType.Int64 });
+        var product = new Table { Name = "Product" };
+        product.Columns.Add(new DataColumn { Name = "ProductKey", DataType = DataType.Int64 });
+        product.Columns.Add(new DataColumn { Name = "Color", DataType = DataType.String });
+        model.Tables.Add(sales);
+        model.Tables.Add(product);
+        var rel = new SingleColumnRelationship
+        {
+            Name = "SalesProduct",
+            FromColumn = sales.Columns["ProductKey"],
+            ToColumn = product.Columns["ProductKey"],
+            FromCardinality = RelationshipEndCardinality.Many,
+            ToCardinality = RelationshipEndCardinality.One,
+        };
+        model.Relationships.Add(rel);
+        return (model, sales, product, rel);
+    }
+
+    [Fact]
+    public void ManySideExpandsToOneSide()
+    {
+        var (model, sales, product, _) = SalesProduct();
+        var analyzer = new SemanticAnalyzer(model);
+        var cache = analyzer.ModelStructureCache;
+
+        Assert.Empty(analyzer.ModelErrorMessages);
+        Assert.True(cache.HasExpandedTable(sales, product));
+        Assert.True(cache.HasExpandedColumn(sales, product.Columns["Color"]));
+        Assert.False(cache.HasExpandedTable(product, sales));
+        Assert.Equal(new HashSet<Table> { product }, cache.GetExpandedTables(product));
+        Assert.True(cache.IsTableUnique(product));
+        Assert.False(cache.IsTableUnique(sales));
+
+        // One direction: Product filters Sales, Sales does not filter Product
+        Assert.Contains(sales, cache.GetFilteringTables(product));
+        Assert.DoesNotContain(product, cache.GetFilteringTables(sales));
+    }
+
+    [Fact]
+    public void BothDirectionsChangesFilteringNotExpansion()
+    {
+        var (model, sales, product, rel) = SalesProduct();
+        rel.CrossFilteringBehavior = CrossFilteringBehavior.BothDirections;
+        var cache = new SemanticAnalyzer(model).ModelStructureCache;
+
+        Assert.Contains(product, cache.GetFilteringTables(sales));
+        Assert.Contains(sales, cache.GetFilteringTables(product));
+        Assert.False(cache.HasExpandedTable(product, sales));
+    }
+
+    [Fact]
+    public void InactiveRelationshipExpandsOnlyWhenActivated()
+    {
+        var (model, sales, product, rel) = SalesProduct();
+        rel.IsActive = false;
+        var cache = new SemanticAnalyzer(model).ModelStructureCache;
+        var result = DaxResult.TableFactory.Table(sales);
+
+        Assert.False(cache.HasExpandedTable(sales, product));
+        Assert.False(cache.HasExpandedColumn(result, product.Columns["Color"]));
+
+        result.ModifiedRelationships = new Dictionary<Relationship, CrossFilterDirection> { [rel] = CrossFilterDirection.OneWay };
+        Assert.True(cache.HasExpandedColumn(result, product.Columns["Color"]));
+    }
+}
