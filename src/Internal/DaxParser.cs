@@ -237,6 +237,12 @@ public partial class DaxParser : DaxParserBase {
 			return GetRuleContext<TupleExprContext>(0);
 		}
 		public FunctionExprContext(FunctionCallContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitFunctionExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class DataTableFunctionExprContext : FunctionCallContext {
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode DATATABLE() { return GetToken(DaxParser.DATATABLE, 0); }
@@ -250,6 +256,12 @@ public partial class DaxParser : DaxParserBase {
 			return GetRuleContext<DataTableContext>(0);
 		}
 		public DataTableFunctionExprContext(FunctionCallContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDataTableFunctionExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -340,6 +352,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_function; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitFunction(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -410,6 +428,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_constantFunction; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitConstantFunction(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -453,6 +477,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_constantFunctionCall; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitConstantFunctionCall(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -493,6 +523,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_literalOrBlank; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitLiteralOrBlank(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -543,6 +579,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_literal; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitLiteral(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -640,6 +682,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_dataTypeKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDataTypeKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -683,6 +731,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_directionKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDirectionKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -723,6 +777,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_sampleKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitSampleKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -763,6 +823,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_orderKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitOrderKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -804,6 +870,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_extensionKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitExtensionKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -844,6 +916,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_truncationKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTruncationKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -884,6 +962,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_tiesKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTiesKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -924,6 +1008,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_pathItemKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitPathItemKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -970,6 +1060,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_timeKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTimeKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1012,6 +1108,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_blanksKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitBlanksKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1052,6 +1154,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_windowBoundsKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitWindowBoundsKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1097,6 +1205,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_nameofComponentKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitNameofComponentKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1138,6 +1252,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_nameofEscapedKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitNameofEscapedKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1178,6 +1298,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_associatedColumnsBehaviourKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitAssociatedColumnsBehaviourKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1219,6 +1345,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_textSearchMatchModeKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTextSearchMatchModeKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1307,6 +1439,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_keyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1476,6 +1614,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_dataTable; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDataTable(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1543,6 +1687,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_dataRow; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDataRow(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -1619,6 +1769,12 @@ public partial class DaxParser : DaxParserBase {
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode MINUS() { return GetToken(DaxParser.MINUS, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode NOT() { return GetToken(DaxParser.NOT, 0); }
 		public UnaryExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUnaryExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class InExprContext : ExprContext {
 		public ExprContext left;
@@ -1634,12 +1790,24 @@ public partial class DaxParser : DaxParserBase {
 			return GetRuleContext<ExprContext>(i);
 		}
 		public InExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitInExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class LiteralExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public LiteralContext literal() {
 			return GetRuleContext<LiteralContext>(0);
 		}
 		public LiteralExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitLiteralExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class CalcShortcutExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public ColumnOrMeasureContext columnOrMeasure() {
@@ -1649,18 +1817,36 @@ public partial class DaxParser : DaxParserBase {
 			return GetRuleContext<TupleExprContext>(0);
 		}
 		public CalcShortcutExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitCalcShortcutExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class FunctionCallExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public FunctionCallContext functionCall() {
 			return GetRuleContext<FunctionCallContext>(0);
 		}
 		public FunctionCallExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitFunctionCallExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class TableConstructorExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public TableConstructorContext tableConstructor() {
 			return GetRuleContext<TableConstructorContext>(0);
 		}
 		public TableConstructorExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTableConstructorExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class ParensExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode LPAREN() { return GetToken(DaxParser.LPAREN, 0); }
@@ -1669,6 +1855,12 @@ public partial class DaxParser : DaxParserBase {
 			return GetRuleContext<ExprContext>(0);
 		}
 		public ParensExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitParensExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class VarDeclarationBlockExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode RETURN() { return GetToken(DaxParser.RETURN, 0); }
@@ -1682,18 +1874,36 @@ public partial class DaxParser : DaxParserBase {
 			return GetRuleContext<VarDeclarationContext>(i);
 		}
 		public VarDeclarationBlockExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitVarDeclarationBlockExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class TableOrVariableRefExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public TableOrVariableContext tableOrVariable() {
 			return GetRuleContext<TableOrVariableContext>(0);
 		}
 		public TableOrVariableRefExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTableOrVariableRefExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class ColumnOrMeasureRefExprContext : ExprContext {
 		[System.Diagnostics.DebuggerNonUserCode] public ColumnOrMeasureContext columnOrMeasure() {
 			return GetRuleContext<ColumnOrMeasureContext>(0);
 		}
 		public ColumnOrMeasureRefExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitColumnOrMeasureRefExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 	public partial class BinaryExprContext : ExprContext {
 		public ExprContext left;
@@ -1721,6 +1931,12 @@ public partial class DaxParser : DaxParserBase {
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode AND() { return GetToken(DaxParser.AND, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode OR() { return GetToken(DaxParser.OR, 0); }
 		public BinaryExprContext(ExprContext context) { CopyFrom(context); }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitBinaryExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2068,6 +2284,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_tupleExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTupleExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2134,6 +2356,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_exprList; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitExprList(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2195,6 +2423,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_delimitedExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDelimitedExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2247,6 +2481,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_tableConstructor; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTableConstructor(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2304,6 +2544,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_tableConstructorRow; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTableConstructorRow(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2364,6 +2610,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_varDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitVarDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2411,6 +2663,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_tableOrVariable; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTableOrVariable(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2586,6 +2844,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_functionName; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitFunctionName(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2644,6 +2908,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlKeyword; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlKeyword(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2699,6 +2969,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_otherValidTableNameKeywords; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitOtherValidTableNameKeywords(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2744,6 +3020,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_columnOrMeasure; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitColumnOrMeasure(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2797,6 +3079,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_columnVariation; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitColumnVariation(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2839,6 +3127,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_measureDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitMeasureDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2885,6 +3179,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_mParameterDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitMParameterDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2929,6 +3229,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_columnDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitColumnDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -2976,6 +3282,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_tableDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitTableDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3031,6 +3343,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_functionDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitFunctionDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3079,6 +3397,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_visualShapeDefinition; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitVisualShapeDefinition(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3150,6 +3474,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_visualShapeAxis; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitVisualShapeAxis(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3216,6 +3546,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_visualCalcKeywords; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitVisualCalcKeywords(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3288,6 +3624,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_visualShapeGroupDefinition; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitVisualShapeGroupDefinition(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3343,6 +3685,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_groupColumnList; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitGroupColumnList(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3396,6 +3744,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_groupTotal; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitGroupTotal(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3432,6 +3786,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_densifyDefinition; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDensifyDefinition(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3474,6 +3834,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlMeasureDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlMeasureDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3529,6 +3895,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlColumnDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlColumnDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3573,6 +3945,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlTableDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlTableDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3617,6 +3995,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlFunctionDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlFunctionDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3658,6 +4042,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_columnDeclarationName; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitColumnDeclarationName(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3694,6 +4084,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlCalcGroupDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlCalcGroupDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3734,6 +4130,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlCalcItemDeclarations; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlCalcItemDeclarations(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3790,6 +4192,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlCalcItemDeclaration; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlCalcItemDeclaration(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3882,6 +4290,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_defineBlock; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDefineBlock(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -3970,6 +4384,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_orderByExpression; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitOrderByExpression(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4030,6 +4450,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_orderByBlock; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitOrderByBlock(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4093,6 +4519,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_startAtBlock; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitStartAtBlock(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4154,6 +4586,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_evaluateExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitEvaluateExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4217,6 +4655,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_queryExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitQueryExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4280,6 +4724,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfParamType; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfParamType(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4326,6 +4776,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfParamSubType; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfParamSubType(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4366,6 +4822,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfParamEvalKind; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfParamEvalKind(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4413,6 +4875,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfParamSpec; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfParamSpec(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4484,6 +4952,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfParam; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfParam(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4551,6 +5025,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfParamList; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfParamList(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4617,6 +5097,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4659,6 +5145,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_udfObjectExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitUdfObjectExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4695,6 +5187,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_objectExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitObjectExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4739,6 +5237,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlExprOrBlank; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlExprOrBlank(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4782,6 +5286,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyDetailRows; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyDetailRows(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4821,6 +5331,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyFormatString; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyFormatString(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4860,6 +5376,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiStatusExpression; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiStatusExpression(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4899,6 +5421,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiTrendExpression; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiTrendExpression(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4938,6 +5466,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiTargetExpression; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiTargetExpression(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -4977,6 +5511,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyDescription; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyDescription(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5016,6 +5556,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyDisplayFolder; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyDisplayFolder(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5055,6 +5601,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiStatusDescription; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiStatusDescription(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5094,6 +5646,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiStatusGraphic; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiStatusGraphic(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5133,6 +5691,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiTrendDescription; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiTrendDescription(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5172,6 +5736,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiTrendGraphic; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiTrendGraphic(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5211,6 +5781,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiTargetDescription; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiTargetDescription(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5250,6 +5826,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyKpiTargetFormatString; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyKpiTargetFormatString(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5289,6 +5871,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyDataType; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyDataType(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5328,6 +5916,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyVisible; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyVisible(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5367,6 +5961,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyPrecedence; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyPrecedence(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5406,6 +6006,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlPropertyOrdinal; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlPropertyOrdinal(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5488,6 +6094,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlProperty; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlProperty(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5640,6 +6252,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlCalcItemProperty; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlCalcItemProperty(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5698,6 +6316,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlProperties; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlProperties(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5747,6 +6371,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlCalcItemProperties; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlCalcItemProperties(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5811,6 +6441,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlObjDefinition; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlObjDefinition(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
@@ -5903,6 +6539,12 @@ public partial class DaxParser : DaxParserBase {
 		{
 		}
 		public override int RuleIndex { get { return RULE_ddlExpr; } }
+		[System.Diagnostics.DebuggerNonUserCode]
+		public override TResult Accept<TResult>(IParseTreeVisitor<TResult> visitor) {
+			IDaxParserVisitor<TResult> typedVisitor = visitor as IDaxParserVisitor<TResult>;
+			if (typedVisitor != null) return typedVisitor.VisitDdlExpr(this);
+			else return visitor.VisitChildren(this);
+		}
 	}
 
 	[RuleVersion(0)]
