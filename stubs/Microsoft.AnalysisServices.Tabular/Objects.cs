@@ -264,8 +264,8 @@ public class SingleColumnRelationship : Relationship
 {
     public Column FromColumn { get; set; }
     public Column ToColumn { get; set; }
-    public RelationshipEndCardinality FromCardinality { get; set; }
-    public RelationshipEndCardinality ToCardinality { get; set; }
+    public RelationshipEndCardinality FromCardinality { get; set; } = RelationshipEndCardinality.Many;
+    public RelationshipEndCardinality ToCardinality { get; set; } = RelationshipEndCardinality.One;
     public override Table FromTable => FromColumn?.Table;
     public override Table ToTable => ToColumn?.Table;
 }

@@ -76,4 +76,15 @@ public class ModelStructureTests
         result.ModifiedRelationships = new Dictionary<Relationship, CrossFilterDirection> { [rel] = CrossFilterDirection.OneWay };
         Assert.True(cache.HasExpandedColumn(result, product.Columns["Color"]));
     }
+
+    [Theory]
+    [InlineData("SUMX(Sales, LEN(RELATED(Product[Color])))", true)]
+    [InlineData("SUMX(Product, LEN(RELATED(Sales[ProductKey])))", false)]
+    public void RelatedFollowsExpansion(string dax, bool valid)
+    {
+        var (model, _, _, _) = SalesProduct();
+        var analysis = AstHelper.Parse(model, dax, ExpressionType.Object);
+
+        Assert.Equal(valid, analysis.Messages.Count == 0);
+    }
 }
