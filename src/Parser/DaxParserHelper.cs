@@ -1093,7 +1093,7 @@ public static class DaxParserHelper
         if (isParam)
         {
             var func = paramInfo.Function;
-            isParam = func is DaxFunction.KEYWORDMATCH or DaxFunction.SEARCH;
+            isParam = func is DaxFunction.TEXTCONTAINS or DaxFunction.SEARCH;
         }
 
         return isParam && paramInfo.ParamIndex == 2;
