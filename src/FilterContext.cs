@@ -9,8 +9,8 @@ namespace Dax.Analyzer;
 /// <summary>
 /// The filters that CALCULATE arguments (or transitioned row contexts) put on columns and tables,
 /// the filters they remove and the relationships they change. A filter not under KEEPFILTERS
-/// overrides the outer filters on its columns, and weakly on its tables; filtering the date column
-/// of a date table removes the filters on that table.
+/// overrides the outer filters on its model columns, and weakly on its lineage tables; filtering
+/// the date column of a date table removes the filters on that table.
 /// </summary>
 public class FilterContext : AbstractContext
 {
@@ -97,7 +97,9 @@ public class FilterContext : AbstractContext
                 break;
         }
 
-        return found ? new FilterContext(node, columnFilters, tableFilters, null, relationships, columnRemovals, tableRemovals, weak, removeAll, toShadow, false) : null;
+        // The merged removals already hold what each filter overrides.
+        var merged = columnFilters.Values.Concat(tableFilters.Values).SelectMany(f => f).ToHashSet();
+        return found ? new FilterContext(node, columnFilters, tableFilters, merged, relationships, columnRemovals, tableRemovals, weak, removeAll, toShadow, false) : null;
     }
 
     /// <summary>
@@ -154,13 +156,15 @@ public class FilterContext : AbstractContext
                     if (filter is FunctionNode { Function: DaxFunction.KEEPFILTERS, Args: [var arg, ..] })
                         inner = arg;
                 }
-                columnFilters.AddFilter(filter, filter.Result.LineageColumns.Union(inner.Result.LineageColumns));
+                columnFilters.AddFilter(filter, ModelColumns(filter.Result).Union(ModelColumns(inner.Result)));
                 tableFilters.AddFilter(filter, filter.Result.LineageTables.Union(inner.Result.LineageTables));
             }
         }
 
         return new FilterContext(node, columnFilters, tableFilters, kept, relationships, columnRemovals, tableRemovals, weak, removeAll, toShadow, false);
     }
+
+    static IEnumerable<Column> ModelColumns(DaxResult result) => result.Columns.Select(c => c.TomColumn).OfType<Column>();
 
     /// <summary>
     /// The filters that a context transition makes of the rows of the given iterators.
@@ -171,7 +175,7 @@ public class FilterContext : AbstractContext
         var tableFilters = new Dictionary<Table, IReadOnlyList<DaxBaseNode>>();
         foreach (var rc in rowContexts)
         {
-            columnFilters.AddFilter(rc.TableExpression ?? node, rc.Iterator.LineageColumns);
+            columnFilters.AddFilter(rc.TableExpression ?? node, ModelColumns(rc.Iterator));
             tableFilters.AddFilter(rc.TableExpression ?? node, rc.Iterator.LineageTables);
         }
 

@@ -35,7 +35,8 @@ public class DaxResult
     public ResultFilterType FilterType { get; set; }
     public bool IsFilter() => FilterType != ResultFilterType.NotApplicable;
     public IReadOnlyList<Table> LineageTables => lineageTables;
-    public IEnumerable<Column> LineageColumns => Columns.Select(c => c.TomColumn).OfType<Column>();
+    // The model columns of the result that do not come with one of its lineage tables.
+    public IEnumerable<Column> LineageColumns => Columns.Select(c => c.TomColumn).Where(c => c != null && !lineageTables.Contains(c.Table));
     public Dictionary<Relationship, CrossFilterDirection> ModifiedRelationships { get; set; } = new();
     public IReadOnlyList<Table> FlaggedTables { get; set; }
     public IReadOnlyList<Column> FlaggedColumns { get; set; }
@@ -96,11 +97,12 @@ public class DaxResult
         public static DaxResult Column(Column column) => Column(new DaxColumn(column));
 
         /// <summary>
-        /// The table's columns, plus the given ones it does not hold yet, with the table as lineage.
+        /// The table's columns but the excluded ones (a calculated column is not in its own row
+        /// context), with the table as lineage.
         /// </summary>
-        public static DaxResult Table(Table table, IEnumerable<Column> columns = null)
+        public static DaxResult Table(Table table, IEnumerable<Column> excludedColumns = null)
         {
-            var result = Columns(table.GetColumns().Union(columns ?? []));
+            var result = Columns(table.GetColumns().Except(excludedColumns ?? []));
             result.AddLineage(table);
             return result;
         }
