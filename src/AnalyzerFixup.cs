@@ -367,11 +367,9 @@ public static class SemanticAnalyzerFixupExtension
             var kpiStatusObj = new ReferencableObject(measure.KPI, KpiProperty.Status);
             var kpiTrendObj = new ReferencableObject(measure.KPI, KpiProperty.Trend);
             var kpiGoalObj = new ReferencableObject(measure.KPI, KpiProperty.Target);
-            // The alwaysAddQuotes value is also passed as alwaysRemoveQualifier. The caller's
-            // alwaysRemoveQualifier is not forwarded.
-            analyzer.FixupKpi(kpiStatusObj, measure, newName, alwaysAddQuotes, alwaysAddQuotes, fixupApplier ?? DefaultFixupApplier);
-            analyzer.FixupKpi(kpiTrendObj, measure, newName, alwaysAddQuotes, alwaysAddQuotes, fixupApplier ?? DefaultFixupApplier);
-            analyzer.FixupKpi(kpiGoalObj, measure, newName, alwaysAddQuotes, alwaysAddQuotes, fixupApplier ?? DefaultFixupApplier);
+            analyzer.FixupKpi(kpiStatusObj, measure, newName, alwaysAddQuotes, alwaysRemoveQualifier, fixupApplier ?? DefaultFixupApplier);
+            analyzer.FixupKpi(kpiTrendObj, measure, newName, alwaysAddQuotes, alwaysRemoveQualifier, fixupApplier ?? DefaultFixupApplier);
+            analyzer.FixupKpi(kpiGoalObj, measure, newName, alwaysAddQuotes, alwaysRemoveQualifier, fixupApplier ?? DefaultFixupApplier);
         }
 
         analyzer.ReanalyzeAffectedChainByName(newName);

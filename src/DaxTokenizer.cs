@@ -65,6 +65,7 @@ public static class DaxTokenizer
             {
                 case DaxParser.IDENTIFIER:
                 case DaxParser.UNQUOTED_IDENTIFIER:
+                case DaxParser.STRING_LITERAL:
                     sb.Append("\"");
                     // Embedded delimiters are doubled and text upper-cased, making comparison
                     // case-insensitive.

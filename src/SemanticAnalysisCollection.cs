@@ -23,7 +23,7 @@ internal class SemanticAnalysisCollection : IReadOnlyDictionary<ReferencingObjec
     /// <param name="usedBy">Mapping of referenced object to referencing objects (including number of occurences).</param>
     /// <param name="baseObj">The target reference</param>
     /// <param name="directRefs">The number of direct references to the base object, filled as an out parameter.</param>
-    private int CountRefs(Dictionary<object, Dictionary<ReferencingObject, int>> usedBy, object baseObj, out int directRefs) {
+    private int CountRefs(Dictionary<object, Dictionary<ReferencingObject, int>> usedBy, object baseObj, out int directRefs, HashSet<object>? path = null) {
         // Recollection of the algorithm:
         // To determine total refs to baseObj:
         // total_refs(baseObj) = direct_refs(baseObj) + sum(total_refs(ref) * refs_in_ref for ref in refs_to(baseObj) if ref != baseObj)
@@ -38,16 +38,18 @@ internal class SemanticAnalysisCollection : IReadOnlyDictionary<ReferencingObjec
         // Direct references count every link, so a measure using the target twice adds 2.
         directRefs = refs.Values.Sum();
         int sum = 0;
+        path ??= [];
+        path.Add(baseObj);
 
         foreach (var (referencingObj, count) in refs) {
-            // skip self-references
-            if (referencingObj.TomObject != baseObj) {
+            // skip self-references and objects already on the path (cycles)
+            if (referencingObj.TomObject != baseObj && !path.Contains(referencingObj.AsReferencable())) {
                 // Indirect uses multiply: if B uses A twice and B is itself used 3 times in total,
-                // those uses add 3 * 2 = 6 to A. A reference cycle longer than a self-reference
-                // recurses without end.
-                sum += CountRefs(usedBy, referencingObj.AsReferencable(), out _) * count;
+                // those uses add 3 * 2 = 6 to A.
+                sum += CountRefs(usedBy, referencingObj.AsReferencable(), out _, path) * count;
             }
         }
+        path.Remove(baseObj);
 
         return directRefs + sum;
     }

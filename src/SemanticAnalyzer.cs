@@ -1332,7 +1332,9 @@ namespace Dax.Analyzer
                 tablesWithDetailRows.Count +
                 rlsPredicates.Count +
                 calcItems.Count +
-                calcGroupsWithNonDefaultExpressions.Count;
+                calcGroupsWithNonDefaultExpressions.Count +
+                partDataCoverageDefExpressions.Count +
+                udfs.Count;
 
             ObjectsAnalyzed = 0;
             this.semanticAnalyses.Clear();

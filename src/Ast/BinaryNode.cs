@@ -10,8 +10,8 @@ namespace Dax.Analyzer.Ast;
 public static class BinaryNodeHelper
 {
     /// <summary>
-    /// Maps a lexer token type to its operator; IN maps to StrictEq, so "x IN y" is typed and
-    /// reported as a comparison.
+    /// Maps a lexer token type to its operator; "==" maps to StrictEq, typed and reported as a
+    /// comparison.
     /// </summary>
     static readonly Dictionary<int, BinaryOperator> BinaryOperatorMap = new()
     {
@@ -227,7 +227,7 @@ public static class BinaryNodeHelper
 
                 return DataType.Double;
 
-            case DaxParser.IN:
+            case DaxParser.STRICTEQ:
             case DaxParser.EQ:
             case DaxParser.NE:
             case DaxParser.L:

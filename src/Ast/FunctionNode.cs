@@ -1,4 +1,3 @@
-using Antlr4.Runtime;
 using Dax.Analyzer.Ast.Visitor;
 using Dax.Analyzer.Internal;
 using Dax.Analyzer.Parser;
@@ -31,6 +30,8 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         { (DaxFunction.DATEDIFF, 2), ArgType.TimeInterval },
         { (DaxFunction.PARALLELPERIOD, 2), ArgType.ParallelPeriodInterval },
         { (DaxFunction.CONVERT, 1), ArgType.DataType },
+        { (DaxFunction.NAMEOF, 1), ArgType.NameOfComponent },
+        { (DaxFunction.NAMEOF, 2), ArgType.NameOfEscaped },
         { (DaxFunction.PATHITEM, 2), ArgType.PathItemType },
         { (DaxFunction.PATHITEMREVERSE, 2), ArgType.PathItemType },
     };
@@ -83,7 +84,7 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         for (int i = 0; i < count; i++)
         {
             if (Args[i] is null)
-                VisitParameter(metadata, parameters[i], i, ref table);
+                VisitParameter(metadata, parameters[i]!, i, ref table);
         }
 
         if (pushedFilterContext)
@@ -100,22 +101,44 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         };
         if (this.IsFilterRemovalFunction() && EvaluationRule.IsFilterRule())
             Result.FilterType = ResultFilterType.FilterRemoval;
+        if (Function == DaxFunction.CONVERT && count > 1 && Args[1] is KeywordNode dataType)
+            Result = DaxResult.ScalarFactory.FromType(dataType.GetCorrespondingDataType());
+        if (Function == DaxFunction.DETAILROWS && count > 0)
+        {
+            if (Args[0] is MeasureRefNode { Measure: { } measure })
+                Result = visitor.RequestDetailRows(measure);
+            else
+                visitor.SemanticError(SemanticErrors.NotRefMeasureArg, CstArgs[0], FunctionName, metadata.Parameters[0].Name);
+        }
+        if (Function == DaxFunction.NAMEOF && count > 0 && Args[0] is not (MeasureRefNode or ColumnRefNode { IsQualified: true } or TableRefNode or CalendarRefNode or UdfParamPassByRefNode))
+            visitor.SemanticError(SemanticErrors.NameOfFullyQualified, CstArgs[0]);
 
         if (Function == DaxFunction.TOPNSKIP && count > 2
             && !TopnskipHelper.ValidTopnskipTableExpression(Args[2], Args[1] is not LiteralNode { Value: "0" }, false, out var message))
             visitor.SemanticError(message, CstArgs[2]);
     }
 
-    private void VisitParameter(FunctionMetadata metadata, ParameterMetadata? parameter, int i, ref DaxBaseNode? table)
+    private void VisitParameter(FunctionMetadata metadata, ParameterMetadata parameter, int i, ref DaxBaseNode? table)
     {
-        if (parameter is null)
-        {
-            VisitArg(i);
-            return;
-        }
-
         var kind = GetKind(parameter);
-        if (parameter.Iterator)
+        if (Function == DaxFunction.NAMEOF && i == 0)
+        {
+            Visitor.PushRule(EvaluationRuleType.NameOf);
+            VisitArg(i);
+            Visitor.PopRule();
+        }
+        else if (parameter.Iterator && kind == Kind.Column)
+        {
+            // FIRSTNONBLANK and LASTNONBLANK iterate the values of a column.
+            Visitor.PushRule(EvaluationRuleType.Aggregate);
+            table = VisitArg(i);
+            Visitor.PopRule();
+            if (table.IsColumn(out var column))
+                table.Result = DaxResult.TableFactory.Column(column);
+            else
+                ValidateArg(i, ArgType.ColumnRef);
+        }
+        else if (parameter.Iterator)
         {
             table = VisitIteratorArg(i, true);
         }
@@ -190,8 +213,9 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
 
     /// <summary>
     /// The parameter an argument stands for. Past the fixed parameters the repeatable ones are
-    /// taken in turn, except where the group holds a Name: there a string is a name, the argument
-    /// after a name is its expression, and others go by whether they are a column reference.
+    /// taken in turn, except where the group holds an optional Name: there a string is a name, the
+    /// argument after a name is its expression, and others go by whether they are a column
+    /// reference.
     /// </summary>
     private ParameterMetadata? GetParameter(FunctionMetadata metadata, int i)
     {
@@ -207,7 +231,7 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         if (trailing > 0 && i >= ArgCount - trailing && (ArgCount - first - trailing) % group.Length == 0)
             return parameters[parameters.Length - (ArgCount - i)];
         var name = Array.FindIndex(group, p => GetKind(p) == Kind.Name);
-        if (name < 0)
+        if (name < 0 || !group[name].Optional)
             return group[(i - first) % group.Length];
         if (IsNameArg(i))
             return group[name];
@@ -223,7 +247,7 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
     {
         var name = parameter.Name ?? string.Empty;
         var column = name.Contains("Column", StringComparison.OrdinalIgnoreCase);
-        var table = name.Contains("Table", StringComparison.OrdinalIgnoreCase);
+        var table = name.Contains("Table", StringComparison.OrdinalIgnoreCase) || column && name.Contains("Or");
         return name.Equals("Name", StringComparison.OrdinalIgnoreCase) ? Kind.Name
             : name.Equals("Dates", StringComparison.OrdinalIgnoreCase) ? Kind.Dates
             : name.StartsWith("Filter", StringComparison.OrdinalIgnoreCase) ? Kind.Filter
@@ -235,7 +259,7 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
 
     private DaxResult GetScalarResult(FunctionMetadata metadata, int count, bool transition)
     {
-        if (DaxMetadata.IsAggregator(Function) && count > 0 && Args[0].IsColumn(out var column) && column is not null)
+        if (DaxMetadata.IsAggregator(Function) && count > 0 && Args[0].IsColumn(out var column))
         {
             if (AggregateNodeHelper.DataTypeWarning(Function, column.DataType))
                 Visitor.Warning(Warnings.WrongAggregateInputType, this, FunctionName, column.DataType);
@@ -243,6 +267,16 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
             if (dataType != DataType.Unknown)
                 return DaxResult.ScalarFactory.FromType(dataType);
         }
+
+        // IF, SWITCH, COALESCE and IFERROR give the common type of the values they return.
+        var values = Enumerable.Range(0, count).Where(i => Function switch
+        {
+            DaxFunction.IF or DaxFunction.IFEAGER => i > 0,
+            DaxFunction.SWITCH => i > 1 && (i % 2 == 0 || i == count - 1),
+            _ => Function is DaxFunction.COALESCE or DaxFunction.IFERROR
+        }).Where(i => !Args[i].IsBlank() && !Args[i].IsFunction(DaxFunction.BLANK)).Select(i => Args[i].Result.DataType).ToList();
+        if (values.Count > 0 && !values.Contains(DataType.Automatic))
+            return DaxResult.ScalarFactory.FromType(values.Aggregate(BinaryNodeHelper.DecayDataTypes));
 
         // CALCULATE gives what its expression gives, and RELATED or LOOKUPVALUE their column's type.
         return count > 0 && (transition || metadata.Returns == ReturnValue.AnyScalar && Args[0].IsColumnRef())
@@ -285,9 +319,9 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
                 else
                     added.Add(new DaxColumn(name, Args[i + 1]));
             }
-            else if (kind is Kind.Column or Kind.TableOrColumn or Kind.Dates && Args[i].IsColumn(out var column) && column is not null)
+            else if (kind is Kind.Column or Kind.TableOrColumn or Kind.Dates && Args[i].IsColumn(out var column))
                 columns.Add(column);
-            else if (!grouping && Args[i].Result.IsTable && (parameter.Iterator || kind is Kind.Table or Kind.TableOrColumn || i == 0) && !(setFunction && tables.Count > 0))
+            else if (!grouping && Args[i].Result.IsTable && kind != Kind.Filter && !(setFunction && tables.Count > 0))
                 tables.Add(Args[i].Result);
         }
 

@@ -1,11 +1,7 @@
 using Antlr4.Runtime.Tree;
 using Dax.Analyzer.Ast;
-using Dax.Analyzer.Language;
+using Dax.Analyzer.Internal;
 using Dax.Analyzer.Parser;
-using Dax.Analyzer.SemanticAnalysis;
-using Dax.Analyzer.SemanticAnalysis.Visitors;
-using Dax.Analyzer.View;
-using Dax.Metadata;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -54,7 +50,7 @@ namespace Dax.Analyzer.Debugger
                 select +=
                     ((variable.Result.IsTable) ? $",\n    (\"Variable\",\"{variable.Name}\",\"Table\",,COUNTROWS({variable.Name}), {variable.Result.Columns.Count}" :
                     $",\n    (\"Variable\",\"{variable.Name}\",\"Scalar\",{variable.Name},,") +
-                    $",{variable.DeclaringNode.VariableExpression.FromChar},{variable.DeclaringNode.VariableExpression.ToChar})";
+                    $",{variable.Expression.FromChar},{variable.Expression.ToChar})";
             }
 
             // Doubling quotes lets the part's own text sit inside a DAX string literal in the
@@ -189,26 +185,33 @@ namespace Dax.Analyzer.Debugger
                 var child = node.GetChild(i);
                 if (child is ITerminalNode terminalNode && terminalNode.Symbol != null)
                 {
-                    if (terminalNode.Symbol.Type == 415)
+                    if (terminalNode.Symbol.Type == DaxParser.COLUMN_OR_MEASURE)
                     {
                         expression.Append("[");
                         expression.Append(terminalNode.Symbol.Text);
                         expression.Append("]");
                     }
                     else
-                    if (terminalNode.Symbol.Type == 414)
+                    if (terminalNode.Symbol.Type == DaxParser.QTABLEIDENTIFIER)
                     {
                         expression.Append("'");
                         expression.Append(terminalNode.Symbol.Text);
                         expression.Append("'");
                     }
                     else
-                    if (terminalNode.Symbol.Type == 416)
+                    if (terminalNode.Symbol.Type == DaxParser.STRING_LITERAL)
+                    {
+                        expression.Append("\"");
+                        expression.Append(terminalNode.Symbol.Text);
+                        expression.Append("\"");
+                    }
+                    else
+                    if (terminalNode.Symbol.Type == DaxParser.TABLE_OR_VARIABLE)
                     {
                         expression.Append(terminalNode.Symbol.Text);
                         expression.Append(" ");
                     }
-                    else if (terminalNode.Symbol.Type == 411 || terminalNode.Symbol.Type == 412)
+                    else if (terminalNode.Symbol.Type == DaxParser.INTEGER_LITERAL || terminalNode.Symbol.Type == DaxParser.REAL_LITERAL)
                     {
                         expression.Append(terminalNode.Symbol.Text);
                         expression.Append(" ");

@@ -273,6 +273,7 @@ public partial class DaxParser : DaxParserBase {
 			State = 204;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
+			case DETAILROWS_KEYWORD:
 			case BLANK:
 			case SECOND:
 			case MINUTE:
@@ -382,6 +383,7 @@ public partial class DaxParser : DaxParserBase {
 				Match(OTHER_IDENTIFIER);
 				}
 				break;
+			case DETAILROWS_KEYWORD:
 			case BLANK:
 			case SECOND:
 			case MINUTE:
@@ -2826,6 +2828,7 @@ public partial class DaxParser : DaxParserBase {
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode TRUE() { return GetToken(DaxParser.TRUE, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode FALSE() { return GetToken(DaxParser.FALSE, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode BLANK() { return GetToken(DaxParser.BLANK, 0); }
+		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode DETAILROWS_KEYWORD() { return GetToken(DaxParser.DETAILROWS_KEYWORD, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode CURRENCY() { return GetToken(DaxParser.CURRENCY, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode ABS() { return GetToken(DaxParser.ABS, 0); }
 		[System.Diagnostics.DebuggerNonUserCode] public ITerminalNode CALENDAR() { return GetToken(DaxParser.CALENDAR, 0); }
@@ -2862,7 +2865,7 @@ public partial class DaxParser : DaxParserBase {
 			{
 			State = 421;
 			_la = TokenStream.LA(1);
-			if ( !(((((_la - 28)) & ~0x3f) == 0 && ((1L << (_la - 28)) & 1152921506586592253L) != 0)) ) {
+			if ( !((((_la) & ~0x3f) == 0 && ((1L << _la) & 531433826195349504L) != 0) || _la==CALENDAR) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -6680,12 +6683,12 @@ public partial class DaxParser : DaxParserBase {
 		0,120,121,3,0,43,50,78,79,81,81,1,0,38,42,2,0,39,39,51,51,1,0,24,25,1,
 		0,84,86,2,0,29,29,87,87,1,0,26,27,2,0,44,44,50,50,1,0,30,37,1,0,52,55,
 		1,0,58,59,2,0,7,9,88,91,1,0,92,94,1,0,95,96,1,0,97,99,1,0,133,134,1,0,
-		135,136,2,0,139,142,145,147,6,0,28,28,30,37,43,43,53,54,56,58,88,88,4,
-		0,6,6,10,11,13,13,102,117,5,0,60,63,66,68,71,77,80,80,82,83,1,0,64,65,
-		1,0,123,125,2,0,9,9,71,77,2,0,45,49,78,80,1,0,82,83,812,0,204,1,0,0,0,
-		2,209,1,0,0,0,4,211,1,0,0,0,6,213,1,0,0,0,8,219,1,0,0,0,10,229,1,0,0,0,
-		12,231,1,0,0,0,14,233,1,0,0,0,16,235,1,0,0,0,18,237,1,0,0,0,20,239,1,0,
-		0,0,22,241,1,0,0,0,24,243,1,0,0,0,26,245,1,0,0,0,28,247,1,0,0,0,30,249,
+		135,136,2,0,139,142,145,147,7,0,13,13,28,28,30,37,43,43,53,54,56,58,88,
+		88,4,0,6,6,10,11,13,13,102,117,5,0,60,63,66,68,71,77,80,80,82,83,1,0,64,
+		65,1,0,123,125,2,0,9,9,71,77,2,0,45,49,78,80,1,0,82,83,812,0,204,1,0,0,
+		0,2,209,1,0,0,0,4,211,1,0,0,0,6,213,1,0,0,0,8,219,1,0,0,0,10,229,1,0,0,
+		0,12,231,1,0,0,0,14,233,1,0,0,0,16,235,1,0,0,0,18,237,1,0,0,0,20,239,1,
+		0,0,0,22,241,1,0,0,0,24,243,1,0,0,0,26,245,1,0,0,0,28,247,1,0,0,0,30,249,
 		1,0,0,0,32,251,1,0,0,0,34,253,1,0,0,0,36,255,1,0,0,0,38,257,1,0,0,0,40,
 		259,1,0,0,0,42,279,1,0,0,0,44,281,1,0,0,0,46,292,1,0,0,0,48,335,1,0,0,
 		0,50,366,1,0,0,0,52,379,1,0,0,0,54,388,1,0,0,0,56,392,1,0,0,0,58,407,1,

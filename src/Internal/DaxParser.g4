@@ -98,7 +98,7 @@ varDeclaration : VAR tableOrVariable EQ expr;
 tableOrVariable : QTABLEIDENTIFIER | TABLE_OR_VARIABLE | keyword | otherValidTableNameKeywords | ddlKeyword;
 
 functionName
-    : TRUE | FALSE | BLANK | CURRENCY | ABS | CALENDAR | FIRST | LAST
+    : TRUE | FALSE | BLANK | DETAILROWS_KEYWORD | CURRENCY | ABS | CALENDAR | FIRST | LAST
     | SECOND | MINUTE | HOUR | DAY | MONTH | QUARTER | YEAR | WEEK
     ;
 
