@@ -31,13 +31,25 @@ foreach (var (obj, analysis) in analyzer.SemanticAnalyses)
     foreach (var message in analysis.Messages) Console.WriteLine($"  {message.Type}: {message.Message}");
     foreach (var reference in analysis.References.Keys) Console.WriteLine($"  references {Describe(reference)}");
 }
+foreach (var user in analyzer.GetReferences(product.Columns["Color"]).Keys) Console.WriteLine($"Product[Color] is used by {user}");
+analyzer.AggregateReferenceStatistics();
+foreach (var stats in analyzer.ReferenceStats.Values)
+    Console.WriteLine($"{Describe(stats.Object)}: {stats.DirectReferences} direct, {stats.IndirectReferences} indirect references");
 
 if (args.Length > 0)
 {
-    var measure = new Measure { Name = "Query", Expression = args[0] };
-    sales.Measures.Add(measure);
-    var analysis = analyzer.Analyze(new ReferencingObject(measure, DaxProperty.MeasureExpression));
+    // A query (DEFINE or EVALUATE) is analysed as a query, anything else as a measure of Sales.
+    SemanticAnalysis analysis;
+    if (args[0].TrimStart().StartsWith("DEFINE", StringComparison.OrdinalIgnoreCase) || args[0].TrimStart().StartsWith("EVALUATE", StringComparison.OrdinalIgnoreCase))
+        analysis = analyzer.AnalyzeQuery(args[0]);
+    else
+    {
+        var measure = new Measure { Name = "Query", Expression = args[0] };
+        sales.Measures.Add(measure);
+        analysis = analyzer.Analyze(new ReferencingObject(measure, DaxProperty.MeasureExpression));
+    }
     Console.WriteLine($"{args[0]}");
+    if (analysis.Messages.Count == 0) Console.WriteLine("  no messages");
     foreach (var message in analysis.Messages) Console.WriteLine($"  {message.Type}: {message.Message}");
     Console.WriteLine($"  result: {(analysis.EvaluationResult is null ? "none" : analysis.EvaluationResult.IsTable ? "table" : analysis.EvaluationResult.DataType.ToString())}");
     foreach (var reference in analysis.References.Keys) Console.WriteLine($"  references {Describe(reference)}");

@@ -99,7 +99,7 @@ public abstract class Column : NamedMetadataObject
     protected Column() => Variations = new(this);
 
     public Table Table => Parent as Table;
-    public DataType DataType { get; set; }
+    public DataType DataType { get; set; } = DataType.Unknown;
     public bool IsKey { get; set; }
     public bool IsDataTypeInferred { get; set; }
     public MetadataObjectCollection<Variation> Variations { get; }
@@ -145,7 +145,7 @@ public class Measure : NamedMetadataObject
 
     public Table Table => Parent as Table;
     public string Expression { get; set; }
-    public DataType DataType { get; set; }
+    public DataType DataType { get; set; } = DataType.Unknown;
     public KPI KPI { get => kpi; set => SetChild(ref kpi, value); }
     public DetailRowsDefinition DetailRowsDefinition { get => detailRows; set => SetChild(ref detailRows, value); }
     public FormatStringDefinition FormatStringDefinition { get => formatString; set => SetChild(ref formatString, value); }
