@@ -3,24 +3,9 @@
 using Dax.Analyzer;
 using Microsoft.AnalysisServices.Tabular;
 
-var model = new Model();
-var sales = new Table { Name = "Sales" };
-var product = new Table { Name = "Product" };
-model.Tables.Add(sales);
-model.Tables.Add(product);
-sales.Columns.Add(new DataColumn { Name = "Amount", DataType = DataType.Double });
-sales.Columns.Add(new DataColumn { Name = "Qty", DataType = DataType.Int64 });
-sales.Columns.Add(new DataColumn { Name = "ProductKey", DataType = DataType.Int64 });
-sales.Columns.Add(new CalculatedColumn { Name = "Price", Expression = "DIVIDE(Sales[Amount], Sales[Qty])" });
-product.Columns.Add(new DataColumn { Name = "Key", DataType = DataType.Int64 });
-product.Columns.Add(new DataColumn { Name = "Color", DataType = DataType.String });
-model.Relationships.Add(new SingleColumnRelationship
-{
-    FromColumn = sales.Columns["ProductKey"], FromCardinality = RelationshipEndCardinality.Many,
-    ToColumn = product.Columns["Key"], ToCardinality = RelationshipEndCardinality.One
-});
-sales.Measures.Add(new Measure { Name = "Total", Expression = "SUM(Sales[Amount])" });
-sales.Measures.Add(new Measure { Name = "Red Total", Expression = "CALCULATE([Total], Product[Color] = \"Red\")" });
+var model = ExampleModel.Create();
+var sales = model.Tables["Sales"];
+var product = model.Tables["Product"];
 sales.Measures.Add(new Measure { Name = "Broken", Expression = "SUM(Sales[Missing])" });
 
 var analyzer = new SemanticAnalyzer(model);

@@ -10,7 +10,7 @@ public class AstHelperTests
 
     static List<string> Errors(string kind, string dax)
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var sales = model.Tables["Sales"];
         var messages = new List<DocumentMessage>();
         var analysis = kind switch
@@ -29,7 +29,7 @@ public class AstHelperTests
     [Fact]
     public void BuildsAMeasureOverTheModel()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var analysis = AstHelper.BuildMeasure(model, model.Tables["Sales"], "IF([Total] > 1.5, 2, 3)");
 
         Assert.Empty(analysis.Messages);
@@ -69,14 +69,14 @@ public class AstHelperTests
     [InlineData("SWITCH([Total], 1, 2, 3, 4.5)", DataType.Double)]
     public void ConditionalsTakeTheCommonTypeOfTheirValues(string dax, DataType dataType)
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         Assert.Equal(dataType, AstHelper.BuildMeasure(model, model.Tables["Sales"], dax).EvaluationResult.DataType);
     }
 
     [Fact]
     public void FindsTheNodeUnderTheCaret()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var root = AstHelper.BuildMeasure(model, model.Tables["Sales"], Calc).SemanticTree;
 
         Assert.Equal("Amount", Assert.IsType<ColumnRefNode>(AstHelper.GetNodeAtPos(root, 20)).Column.Name);

@@ -9,7 +9,7 @@ public class DebuggerTests
     [Fact]
     public void DebugQueryForAPartAndItsRowsRead()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var tree = AstHelper.BuildMeasure(model, model.Tables["Sales"], "VAR x = 2 RETURN CALCULATE(SUM(Sales[Amount]) * x, Product[Color] = \"Red\")").SemanticTree;
         var query = DaxDebugger.GetDebugString(DaxNodeHelper.Bfs(tree, false).OfType<FunctionNode>().First(f => f.Function == DaxFunction.SUM));
         Assert.StartsWith("EVALUATE\nVAR x =2 \nRETURN\nCALCULATETABLE(\nVAR __result = SUM (Sales [Amount])\n", query);

@@ -7,7 +7,7 @@ public class FixupTests
 {
     static (Model model, Table sales, SemanticAnalyzer analyzer) Analyzed(Action<Model> add = null)
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         add?.Invoke(model);
         var analyzer = new SemanticAnalyzer(model) { AllowUDFs = true, AllowCalendarRefs = true };
         analyzer.FullSemanticAnalysis(false);
@@ -190,7 +190,7 @@ public class FixupTests
     [Fact]
     public void GetModifiedDaxKeepsTheRest()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         const string dax = "CALCULATE ( [Total] , -- keep\n\tProduct[Color] = \"Red\" /* and */ )";
         var tree = AstHelper.Parse(model, dax, ExpressionType.Object, model.Tables["Sales"]).SemanticTree;
 
@@ -202,7 +202,7 @@ public class FixupTests
     [Fact]
     public void FixUnqualifiedColumnsRewritesOnlyUnqualifiedModelColumns()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var sales = model.Tables["Sales"];
         // the tree lists the last [Qty] before the first, so later edits must shift earlier ones
         const string dax = "[Qty] /* c */ * Sales[Amount] -- t\n + [Qty] + SUMX(ADDCOLUMNS(Sales, \"X\", 1), [X])";

@@ -9,7 +9,7 @@ public class ParserTestTests
     [Fact]
     public void RecordedAnalysisSurvivesJsonAndSeesChangedDax()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         SemanticAnalysis Parse(string dax) => AstHelper.Parse(model, dax, ExpressionType.Object, model.Tables["Sales"]);
         const string dax = "CALCULATE(SUM(Sales[Amount]), VALUES(Product[Color])) + SUM(Sales[Missing])";
         var analysis = Parse(dax);

@@ -10,7 +10,7 @@ public class SemanticAnalyzerTests
     // The example's model with one object of every kind that ReferencingObject wraps.
     static Model FullModel()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var sales = model.Tables["Sales"];
         var total = sales.Measures["Total"];
         sales.Columns.Add(new CalculatedColumn { Name = "Margin", Expression = "Sales[Price] * 2" });
@@ -212,13 +212,13 @@ public class SemanticAnalyzerTests
             START AT "Red", TRUE
             EVALUATE Colors2
             """;
-        var analysis = new SemanticAnalyzer(TestModel.Create()) { AllowUDFs = true }.AnalyzeQuery(query);
+        var analysis = new SemanticAnalyzer(ExampleModel.Create()) { AllowUDFs = true }.AnalyzeQuery(query);
         Assert.Empty(analysis.Messages);
         Assert.True(analysis.EvaluationResult.IsTable);
         Assert.IsType<QueryNode>(analysis.SemanticTree);
 
         // Without AllowUDFs a query FUNCTION is only warned about.
-        Assert.Equal(MessageType.Warning, Assert.Single(new SemanticAnalyzer(TestModel.Create()).AnalyzeQuery(query).Messages).Type);
+        Assert.Equal(MessageType.Warning, Assert.Single(new SemanticAnalyzer(ExampleModel.Create()).AnalyzeQuery(query).Messages).Type);
     }
 
     [Theory]
@@ -227,7 +227,7 @@ public class SemanticAnalyzerTests
     [InlineData("EVALUATE 1", "The expression specified in the query is not a valid table expression.")]
     public void AnalyzeQuery_WrongQuery_GivesItsMessage(string query, string message)
     {
-        var analysis = new SemanticAnalyzer(TestModel.Create()).AnalyzeQuery(query);
+        var analysis = new SemanticAnalyzer(ExampleModel.Create()).AnalyzeQuery(query);
         Assert.True(analysis.HasError);
         Assert.StartsWith(message, Assert.Single(analysis.Messages).Message);
     }
@@ -235,7 +235,7 @@ public class SemanticAnalyzerTests
     [Fact]
     public void DependenciesAndReferences_LinkMeasuresAndColumns()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var sales = model.Tables["Sales"];
         var (total, red, color) = (sales.Measures["Total"], sales.Measures["Red Total"], model.Tables["Product"].Columns["Color"]);
         var analyzer = new SemanticAnalyzer(model);
@@ -254,7 +254,7 @@ public class SemanticAnalyzerTests
     [Fact]
     public void ReferenceStats_CountIndirectUsesAndStopAtCycles()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var sales = model.Tables["Sales"];
         sales.Measures.Add(new Measure { Name = "Double Red", Expression = "[Red Total] * 2 + [Total]" });
         sales.Measures.Add(new Measure { Name = "A", Expression = "[B] + 1" });
@@ -271,7 +271,7 @@ public class SemanticAnalyzerTests
     [Fact]
     public void SynchronizeCalculatedTableMetadata_KeepsColumnsInStepWithDax()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var colors = new Table { Name = "Colors" };
         var source = new CalculatedPartitionSource { Expression = Summarize };
         colors.Partitions.Add(new Partition { Name = "Colors", Source = source });
@@ -292,7 +292,7 @@ public class SemanticAnalyzerTests
     [Fact]
     public void CalculatedTableColumns_KeepANameTheUserGave()
     {
-        var model = TestModel.Create();
+        var model = ExampleModel.Create();
         var colors = new Table { Name = "Colors" };
         var source = new CalculatedPartitionSource { Expression = Summarize };
         colors.Partitions.Add(new Partition { Name = "Colors", Source = source });

@@ -1,9 +1,7 @@
 using Microsoft.AnalysisServices.Tabular;
 
-namespace Dax.Analyzer.Tests;
-
-/// <summary>The example's model: Sales (many) to Product (one), with measures and a calculated column.</summary>
-static class TestModel
+/// <summary>The example's model: Sales (many) to Product (one), with measures and a calculated column; the tests build it too.</summary>
+static class ExampleModel
 {
     public static Model Create()
     {
