@@ -891,7 +891,7 @@ namespace Dax.Analyzer.Ast
 			{
 				// An empty UDF body is reported as a warning, plus any whitespace findings. No
 				// metadata is returned.
-				errorHandler.Warning(Warnings.UDFEmptyBody, 0, 0);
+				errorHandler.Warning(Warnings.UDFEmptyBody, 0, 0, udfName);
 				semanticAnalysis.ReportBlankExpressionWhitespace(udfDax, errorHandler);
 				if (settings.KeepSemanticTree) semanticAnalysis.SemanticTree = new UnknownNode(null, 0, 0);
 				return (semanticAnalysis, null);
