@@ -76,6 +76,10 @@ public class MeasureRefNode : LeafNode<DaxParser.ColumnOrMeasureContext>, IObjec
             : Measure is null ? QueryScopedMeasure?.Result ?? DdlMeasure?.Result ?? DaxResult.UnknownScalar
             : ReferenceType == ReferenceType.MeasureFormatString ? visitor.RequestMeasureFormatString(Measure, needsTypeInformation)
             : visitor.RequestMeasure(Measure, needsTypeInformation);
+        if (Result.FlaggedTables is { } tables)
+            visitor.FlagIteratedTablesIfFiltered(tables);
+        if (Result.FlaggedColumns is { } columns)
+            visitor.FlagIteratedColumnsIfFiltered(columns);
     }
 }
 

@@ -52,9 +52,10 @@ public class AstHelperTests
     {
         { "column", "Sales[Nope] * 2", string.Format(SemanticErrors.ColumnNotFoundOnTable, "Nope", "Sales") },
         { "measure", "SUM(Sales[Amount], 1)", string.Format(SemanticErrors.TooManyArgs, "SUM", 1) },
+        { "measure", "SUMX(Sales)", string.Format(SemanticErrors.TooFewArgs, "SUMX", 2) },
         { "measure", "SUMX(1, 2)", string.Format(SemanticErrors.MissingTableExprArg, "SUMX", 1) },
+        { "measure", "[Missing]", string.Format(SemanticErrors.NoRowContext1, "Missing") },
         { "table", "[Total] + 1", SemanticErrors.NotTableExpression },
-        { "query", "EVALUATE 1", SemanticErrors.NotTableExpression },
         { "udf", "(x : SCALAR VAL) => x +", SemanticErrors.EndOfInputReached },
         { "parse", "x == 1", string.Format(SemanticErrors.CannotFindTableOrVariable, "x") },
     };

@@ -65,15 +65,17 @@ public class CoreTests
     }
 
     // Context transition makes a calculated column depend on the other columns of its row, unless
-    // CALCULATE removes their filters.
+    // CALCULATE removes their filters; a measure reference hands on the tables its measure iterates.
     [Theory]
     [InlineData("CALCULATE(COUNTROWS(Sales))", 1, false)]
     [InlineData("CALCULATE(COUNTROWS(Sales))", 2, true)]
     [InlineData("CALCULATE(COUNTROWS(Sales), ALL(Sales))", 2, false)]
     [InlineData("CALCULATE(COUNTROWS(Sales), REMOVEFILTERS())", 2, false)]
+    [InlineData("[Rows]", 2, true)]
     public void ContextTransitionCircularDependency(string dax, int columns, bool error)
     {
         var (model, sales, _) = Model();
+        sales.Measures.Add(new Measure { Name = "Rows", Expression = "COUNTROWS(Sales)" });
         var calculated = Enumerable.Range(1, columns).Select(i => new CalculatedColumn { Name = "C" + i, Expression = dax }).ToList();
         foreach (var column in calculated)
             sales.Columns.Add(column);

@@ -16,6 +16,12 @@ public class FixupTests
 
     static void AddMeasure(Model model, string name, string dax) => model.Tables["Sales"].Measures.Add(new Measure { Name = name, Expression = dax });
 
+    static void AddTwice(Model model, string dax)
+    {
+        model.Functions.Add(new Function { Name = "Twice", Expression = "(x : SCALAR NUMERIC) => x * 2" });
+        AddMeasure(model, "T2", dax);
+    }
+
     static Table AddBig(Model model)
     {
         var big = new Table { Name = "Big" };
@@ -149,11 +155,7 @@ public class FixupTests
     [Fact]
     public void UdfFixupAndRenameUdf()
     {
-        var (model, sales, analyzer) = Analyzed(m =>
-        {
-            m.Functions.Add(new Function { Name = "Twice", Expression = "(x : SCALAR NUMERIC) => x * 2" });
-            AddMeasure(m, "T2", "Twice([Total]) + Twice ( 1 )");
-        });
+        var (model, sales, analyzer) = Analyzed(m => AddTwice(m, "Twice([Total]) + Twice ( 1 )"));
         var udf = model.Functions["Twice"];
 
         udf.Name = "Local.Twice";
@@ -169,11 +171,7 @@ public class FixupTests
     [Fact]
     public void DeleteReportsTheMissingReference()
     {
-        var (model, sales, analyzer) = Analyzed(m =>
-        {
-            m.Functions.Add(new Function { Name = "Twice", Expression = "(x : SCALAR NUMERIC) => x * 2" });
-            AddMeasure(m, "T2", "Twice(1)");
-        });
+        var (model, sales, analyzer) = Analyzed(m => AddTwice(m, "Twice(1)"));
         var total = sales.Measures["Total"];
         var udf = model.Functions["Twice"];
 

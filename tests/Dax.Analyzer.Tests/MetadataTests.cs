@@ -17,7 +17,7 @@ public class MetadataTests
     [Fact]
     public void HoldsEveryFunctionUnderItsOwnToken()
     {
-        Assert.Empty(Enum.GetValues<DaxFunction>().Where(f => f != DaxFunction.Unknown && !DaxMetadata.Functions.ContainsKey(f)));
+        Assert.DoesNotContain(Enum.GetValues<DaxFunction>(), f => f != DaxFunction.Unknown && !DaxMetadata.Functions.ContainsKey(f));
         Assert.All(DaxMetadata.Functions, f => Assert.Equal(f.Key, f.Value.Token));
         Assert.Equal(ReturnValue.Integer, DaxMetadata.Functions[DaxFunction.RANK].Returns);
     }

@@ -7,27 +7,10 @@ namespace Dax.Analyzer.Tests;
 
 public class ModelStructureTests
 {
-    // Sales[ProductKey] many-to-one Product[ProductKey]
     static (Model model, Table sales, Table product, SingleColumnRelationship rel) SalesProduct()
     {
-        var model = new Model();
-        var sales = new Table { Name = "Sales" };
-        sales.Columns.Add(new DataColumn { Name = "ProductKey", DataType = DataType.Int64 });
-        var product = new Table { Name = "Product" };
-        product.Columns.Add(new DataColumn { Name = "ProductKey", DataType = DataType.Int64 });
-        product.Columns.Add(new DataColumn { Name = "Color", DataType = DataType.String });
-        model.Tables.Add(sales);
-        model.Tables.Add(product);
-        var rel = new SingleColumnRelationship
-        {
-            Name = "SalesProduct",
-            FromColumn = sales.Columns["ProductKey"],
-            ToColumn = product.Columns["ProductKey"],
-            FromCardinality = RelationshipEndCardinality.Many,
-            ToCardinality = RelationshipEndCardinality.One,
-        };
-        model.Relationships.Add(rel);
-        return (model, sales, product, rel);
+        var model = ExampleModel.Create();
+        return (model, model.Tables["Sales"], model.Tables["Product"], (SingleColumnRelationship)model.Relationships[0]);
     }
 
     [Fact]

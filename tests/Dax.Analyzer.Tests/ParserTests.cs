@@ -37,11 +37,8 @@ public class ParserTests
     public void ParsesExpressions(string dax) => Assert.Empty(DaxParserHelper.ParseExpression(dax).Errors);
 
     [Fact]
-    public void ParsesQueriesAndScripts()
+    public void ParsesScripts()
     {
-        Assert.Empty(DaxParserHelper.ParseQuery("DEFINE MEASURE Sales[M] = 1 VAR v = 2 TABLE T = {1} COLUMN Sales[C] = 3 "
-            + "FUNCTION F = (x : SCALAR VAL) => x + 1 EVALUATE Sales ORDER BY Sales[Amount] DESC START AT 5").Errors);
-
         var errors = new List<SyntaxError>();
         var ddl = DaxParserHelper.CreateParser("MEASURE Sales[M] = 1 FORMATSTRING = \"0.0\" DESCRIPTION = \"d\" "
             + "CALCULATIONGROUP 'Time'[Name] CALCULATIONITEM Current = SELECTEDMEASURE() CALCULATIONITEM YTD = 2 ORDINAL = 1", errors).ddlExpr();

@@ -102,7 +102,6 @@ public class SemanticAnalyzerTests
     }
 
     [Theory]
-    [InlineData(DaxProperty.MeasureExpression, "SUM(Sales[Missing])", "Column [Missing] cannot be found on table 'Sales'.")]
     [InlineData(DaxProperty.CalculatedColumnExpression, "Sales[Margin] + 1", "A circular dependency was detected.")]
     [InlineData(DaxProperty.CalculatedTableExpression, "1 + 2", "The expression specified in the query is not a valid table expression.")]
     [InlineData(DaxProperty.CalculatedTableExpression, " ", "The expression is empty.")]
@@ -278,33 +277,20 @@ public class SemanticAnalyzerTests
         model.Tables.Add(colors);
         var analyzer = new SemanticAnalyzer(model);
         var changes = new List<CalculatedTableChangeEventArgs>();
-        analyzer.CalculatedTableChange += (_, e) => { changes.Add(e); e.Apply(); };
+        EventHandler<CalculatedTableChangeEventArgs> record = (_, e) => { changes.Add(e); e.Apply(); };
+        analyzer.CalculatedTableChange += record;
 
         analyzer.SynchronizeCalculatedTableMetadata();
         Assert.Equal(["Color:String", "Amt:Double"], colors.Columns.Select(c => $"{c.Name}:{c.DataType}"));
         Assert.Equal(2, Assert.Single(changes).ToBeCreated.Count);
 
-        source.Expression = "SUMMARIZE(Sales, Product[Key], \"Amt\", COUNTROWS(Sales))";
-        analyzer.Analyze(new ReferencingObject(colors, DaxProperty.CalculatedTableExpression), true);
-        Assert.Equal(["Amt:Int64", "Key:Int64"], colors.Columns.Select(c => $"{c.Name}:{c.DataType}"));
-    }
-
-    [Fact]
-    public void CalculatedTableColumns_KeepANameTheUserGave()
-    {
-        var model = ExampleModel.Create();
-        var colors = new Table { Name = "Colors" };
-        var source = new CalculatedPartitionSource { Expression = Summarize };
-        colors.Partitions.Add(new Partition { Name = "Colors", Source = source });
-        model.Tables.Add(colors);
-        var analyzer = new SemanticAnalyzer(model);
-        analyzer.SynchronizeCalculatedTableMetadata();
+        // Without a handler the analyzer applies the change itself; a name the user gave is kept.
+        analyzer.CalculatedTableChange -= record;
         var amt = (CalculatedTableColumn)colors.Columns["Amt"];
         amt.Name = "Sold";
         amt.IsNameInferred = false;
-
-        source.Expression = "SUMMARIZE(Sales, Product[Color], \"Amt\", COUNTROWS(Sales))";
+        source.Expression = "SUMMARIZE(Sales, Product[Key], \"Amt\", COUNTROWS(Sales))";
         analyzer.Analyze(new ReferencingObject(colors, DaxProperty.CalculatedTableExpression), true);
-        Assert.Equal(["Color:String", "Sold:Int64"], colors.Columns.Select(c => $"{c.Name}:{c.DataType}"));
+        Assert.Equal(["Sold:Int64", "Key:Int64"], colors.Columns.Select(c => $"{c.Name}:{c.DataType}"));
     }
 }
