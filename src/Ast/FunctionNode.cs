@@ -185,8 +185,11 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         }
         else if (kind is Kind.Column or Kind.TableOrColumn)
         {
-            // Columns passed as such need no row context.
-            Visitor.PushRule(Function == DaxFunction.RELATED ? EvaluationRuleType.Related : EvaluationRuleType.Aggregate);
+            // Columns passed as such need no row context; group-by columns come from the table.
+            if (Function is DaxFunction.SUMMARIZE or DaxFunction.GROUPBY)
+                Visitor.PushGroupingRule(Args[0].Result, RelatedColumnRefs.AllowUnqualified);
+            else
+                Visitor.PushRule(Function == DaxFunction.RELATED ? EvaluationRuleType.Related : EvaluationRuleType.Aggregate);
             VisitArg(i, parameter.Optional);
             Visitor.PopRule();
             if (kind == Kind.Column && !Args[i].IsBlank())

@@ -65,6 +65,13 @@ public class AstHelperTests
     public void FaultsGiveTheirOwnMessage(string kind, string dax, string message) => Assert.Contains(message, Errors(kind, dax));
 
     [Theory]
+    [InlineData("SUMMARIZE(Sales, Product[Color], \"Amt\", [Total])", false)]
+    [InlineData("GROUPBY(ADDCOLUMNS(Sales, \"X\", Sales[Qty]), [X])", false)]
+    [InlineData("SUMMARIZE(Product, Sales[Qty])", true)]
+    public void GroupByColumnsComeFromTheTableOrItsRelatedTables(string dax, bool unrelated) =>
+        Assert.Equal(unrelated ? new[] { string.Format(SemanticErrors.NoRelationshipToColumn, "'Sales'[Qty]") } : [], Errors("table", dax));
+
+    [Theory]
     [InlineData("IF([Total] > 1.5, 2, \"a\")", DataType.Variant)]
     [InlineData("IF([Total] > 1.5, [Total], BLANK())", DataType.Double)]
     [InlineData("SWITCH([Total], 1, 2, 3, 4.5)", DataType.Double)]
