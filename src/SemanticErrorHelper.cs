@@ -24,11 +24,8 @@ internal static class SemanticErrorHelper
         ReportNonStandardWhitespace(errorHandler, tokens?.GetTokens());
     }
 
-    public static void ReportNonStandardWhitespace(ISemanticErrorHandler errorHandler, List<IToken> tokens)
-        => ReportNonStandardWhitespace(errorHandler, (IEnumerable<IToken>)tokens);
-
     // {0} is the code point (U+00A0), {1} the character's name.
-    static void ReportNonStandardWhitespace(ISemanticErrorHandler errorHandler, IEnumerable<IToken> tokens)
+    public static void ReportNonStandardWhitespace(ISemanticErrorHandler errorHandler, IEnumerable<IToken> tokens)
     {
         foreach (var finding in NonStandardWhitespace.Scan(tokens))
             errorHandler.SemanticError(SemanticErrors.NonStandardWhitespace, finding.FromChar, finding.ToChar, finding.CodePoint, finding.CharacterName);

@@ -7,7 +7,7 @@ public enum ColumnType { Data = 1, Calculated = 2, RowNumber = 3, CalculatedTabl
 
 public enum RelationshipEndCardinality { None = 0, One = 1, Many = 2 }
 
-public enum CrossFilteringBehavior { OneDirection = 1, BothDirections = 2, Automatic = 3 }
+public enum CrossFilteringBehavior { OneDirection = 1, BothDirections = 2 }
 
 public enum ObjectType
 {
@@ -16,7 +16,7 @@ public enum ObjectType
     CalculationExpression, DataCoverageDefinition, Function, Calendar, CalendarColumnGroup
 }
 
-public enum PartitionSourceType { None, Calculated, Entity }
+public enum PartitionSourceType { None, Calculated }
 
 public enum ModeType { Import, Default, DirectLake }
 

@@ -187,12 +187,7 @@ public class Partition : NamedMetadataObject
             source = value;
         }
     }
-    public PartitionSourceType SourceType => source switch
-    {
-        CalculatedPartitionSource => PartitionSourceType.Calculated,
-        EntityPartitionSource => PartitionSourceType.Entity,
-        _ => PartitionSourceType.None
-    };
+    public PartitionSourceType SourceType => source is CalculatedPartitionSource ? PartitionSourceType.Calculated : PartitionSourceType.None;
     public DataCoverageDefinition DataCoverageDefinition { get => dataCoverage; set => SetChild(ref dataCoverage, value); }
 }
 
