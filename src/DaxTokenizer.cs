@@ -63,8 +63,6 @@ public static class DaxTokenizer
                 continue;
             switch (token.Type)
             {
-                case DaxParser.IDENTIFIER:
-                case DaxParser.UNQUOTED_IDENTIFIER:
                 case DaxParser.STRING_LITERAL:
                     sb.Append("\"");
                     // Embedded delimiters are doubled and text upper-cased, making comparison

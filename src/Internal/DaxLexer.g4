@@ -148,7 +148,7 @@ ORDINAL_PROPERTY : 'ORDINAL';
 
 DATETIME_LITERAL : 'DT"' ~'"'* '"' {Text = Text.Substring(3, Text.Length - 4);};
 REAL_LITERAL : {Locale == DaxLocale.US}? (DIGITS? '.' DIGITS EXPONENT? | DIGITS '.' | DIGITS EXPONENT)
-    | {Locale != DaxLocale.US}? (DIGITS? ',' DIGITS EXPONENT? | DIGITS EXPONENT);
+    | {Locale != DaxLocale.US}? (DIGITS? ',' DIGITS EXPONENT? | DIGITS ',' | DIGITS EXPONENT);
 INTEGER_LITERAL : DIGITS;
 STRING_LITERAL : '"' (~'"' | '""')* '"' {Text = Text.Substring(1, Text.Length - 2).Replace("\"\"", "\"");};
 QTABLEIDENTIFIER : '\'' (~'\'' | '\'\'')* '\'' {Text = Text.Substring(1, Text.Length - 2).Replace("''", "'");};

@@ -1978,31 +1978,31 @@ public partial class DaxParser : DaxParserBase {
 				    Consume();
 				}
 				State = 307;
-				expr(19);
+				expr(17);
 				}
 				break;
 			case 2:
 				{
-				_localctx = new UnaryExprContext(_localctx);
+				_localctx = new InExprContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
 				State = 308;
-				((UnaryExprContext)_localctx).op = Match(NOT);
+				tupleExpr();
 				State = 309;
-				expr(12);
+				Match(IN);
+				State = 310;
+				((InExprContext)_localctx).table = expr(13);
 				}
 				break;
 			case 3:
 				{
-				_localctx = new InExprContext(_localctx);
+				_localctx = new UnaryExprContext(_localctx);
 				Context = _localctx;
 				_prevctx = _localctx;
-				State = 310;
-				tupleExpr();
-				State = 311;
-				Match(IN);
 				State = 312;
-				((InExprContext)_localctx).table = expr(9);
+				((UnaryExprContext)_localctx).op = Match(NOT);
+				State = 313;
+				expr(11);
 				}
 				break;
 			case 4:
@@ -2127,11 +2127,11 @@ public partial class DaxParser : DaxParserBase {
 						((BinaryExprContext)_localctx).left = _prevctx;
 						PushNewRecursionContext(_localctx, _startState, RULE_expr);
 						State = 337;
-						if (!(Precpred(Context, 18))) throw new FailedPredicateException(this, "Precpred(Context, 18)");
+						if (!(Precpred(Context, 19))) throw new FailedPredicateException(this, "Precpred(Context, 19)");
 						State = 338;
 						((BinaryExprContext)_localctx).op = Match(POW);
 						State = 339;
-						((BinaryExprContext)_localctx).right = expr(19);
+						((BinaryExprContext)_localctx).right = expr(20);
 						}
 						break;
 					case 2:
@@ -2140,7 +2140,7 @@ public partial class DaxParser : DaxParserBase {
 						((BinaryExprContext)_localctx).left = _prevctx;
 						PushNewRecursionContext(_localctx, _startState, RULE_expr);
 						State = 340;
-						if (!(Precpred(Context, 17))) throw new FailedPredicateException(this, "Precpred(Context, 17)");
+						if (!(Precpred(Context, 18))) throw new FailedPredicateException(this, "Precpred(Context, 18)");
 						State = 341;
 						((BinaryExprContext)_localctx).op = TokenStream.LT(1);
 						_la = TokenStream.LA(1);
@@ -2152,7 +2152,7 @@ public partial class DaxParser : DaxParserBase {
 						    Consume();
 						}
 						State = 342;
-						((BinaryExprContext)_localctx).right = expr(18);
+						((BinaryExprContext)_localctx).right = expr(19);
 						}
 						break;
 					case 3:
@@ -2191,12 +2191,25 @@ public partial class DaxParser : DaxParserBase {
 						break;
 					case 5:
 						{
-						_localctx = new BinaryExprContext(new ExprContext(_parentctx, _parentState));
-						((BinaryExprContext)_localctx).left = _prevctx;
+						_localctx = new InExprContext(new ExprContext(_parentctx, _parentState));
+						((InExprContext)_localctx).left = _prevctx;
 						PushNewRecursionContext(_localctx, _startState, RULE_expr);
 						State = 349;
 						if (!(Precpred(Context, 14))) throw new FailedPredicateException(this, "Precpred(Context, 14)");
 						State = 350;
+						Match(IN);
+						State = 351;
+						((InExprContext)_localctx).table = expr(15);
+						}
+						break;
+					case 6:
+						{
+						_localctx = new BinaryExprContext(new ExprContext(_parentctx, _parentState));
+						((BinaryExprContext)_localctx).left = _prevctx;
+						PushNewRecursionContext(_localctx, _startState, RULE_expr);
+						State = 352;
+						if (!(Precpred(Context, 12))) throw new FailedPredicateException(this, "Precpred(Context, 12)");
+						State = 353;
 						((BinaryExprContext)_localctx).op = TokenStream.LT(1);
 						_la = TokenStream.LA(1);
 						if ( !(((((_la - 139)) & ~0x3f) == 0 && ((1L << (_la - 139)) & 463L) != 0)) ) {
@@ -2206,21 +2219,8 @@ public partial class DaxParser : DaxParserBase {
 							ErrorHandler.ReportMatch(this);
 						    Consume();
 						}
-						State = 351;
-						((BinaryExprContext)_localctx).right = expr(15);
-						}
-						break;
-					case 6:
-						{
-						_localctx = new InExprContext(new ExprContext(_parentctx, _parentState));
-						((InExprContext)_localctx).left = _prevctx;
-						PushNewRecursionContext(_localctx, _startState, RULE_expr);
-						State = 352;
-						if (!(Precpred(Context, 13))) throw new FailedPredicateException(this, "Precpred(Context, 13)");
-						State = 353;
-						Match(IN);
 						State = 354;
-						((InExprContext)_localctx).table = expr(14);
+						((BinaryExprContext)_localctx).right = expr(13);
 						}
 						break;
 					case 7:
@@ -2229,11 +2229,11 @@ public partial class DaxParser : DaxParserBase {
 						((BinaryExprContext)_localctx).left = _prevctx;
 						PushNewRecursionContext(_localctx, _startState, RULE_expr);
 						State = 355;
-						if (!(Precpred(Context, 11))) throw new FailedPredicateException(this, "Precpred(Context, 11)");
+						if (!(Precpred(Context, 10))) throw new FailedPredicateException(this, "Precpred(Context, 10)");
 						State = 356;
 						((BinaryExprContext)_localctx).op = Match(AND);
 						State = 357;
-						((BinaryExprContext)_localctx).right = expr(12);
+						((BinaryExprContext)_localctx).right = expr(11);
 						}
 						break;
 					case 8:
@@ -2242,11 +2242,11 @@ public partial class DaxParser : DaxParserBase {
 						((BinaryExprContext)_localctx).left = _prevctx;
 						PushNewRecursionContext(_localctx, _startState, RULE_expr);
 						State = 358;
-						if (!(Precpred(Context, 10))) throw new FailedPredicateException(this, "Precpred(Context, 10)");
+						if (!(Precpred(Context, 9))) throw new FailedPredicateException(this, "Precpred(Context, 9)");
 						State = 359;
 						((BinaryExprContext)_localctx).op = Match(OR);
 						State = 360;
-						((BinaryExprContext)_localctx).right = expr(11);
+						((BinaryExprContext)_localctx).right = expr(10);
 						}
 						break;
 					}
@@ -5255,12 +5255,14 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 659;
+			State = 660;
 			ErrorHandler.Sync(this);
 			switch ( Interpreter.AdaptivePredict(TokenStream,56,Context) ) {
 			case 1:
 				{
 				State = 658;
+				if (!(TokenStream.LA(2) != EQ || !Dax.Analyzer.Parser.DaxParserHelper.IsProperty(TokenStream.LT(1)))) throw new FailedPredicateException(this, "TokenStream.LA(2) != EQ || !Dax.Analyzer.Parser.DaxParserHelper.IsProperty(TokenStream.LT(1))");
+				State = 659;
 				expr(0);
 				}
 				break;
@@ -5304,11 +5306,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 661;
-			Match(DETAILROWS_KEYWORD);
 			State = 662;
-			Match(EQ);
+			Match(DETAILROWS_KEYWORD);
 			State = 663;
+			Match(EQ);
+			State = 664;
 			ddlExprOrBlank();
 			}
 		}
@@ -5349,11 +5351,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 665;
-			Match(FORMAT_STRING_PROPERTY);
 			State = 666;
-			Match(EQ);
+			Match(FORMAT_STRING_PROPERTY);
 			State = 667;
+			Match(EQ);
+			State = 668;
 			ddlExprOrBlank();
 			}
 		}
@@ -5394,11 +5396,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 669;
-			Match(KPI_STATUS_EXPRESSION_PROPERTY);
 			State = 670;
-			Match(EQ);
+			Match(KPI_STATUS_EXPRESSION_PROPERTY);
 			State = 671;
+			Match(EQ);
+			State = 672;
 			ddlExprOrBlank();
 			}
 		}
@@ -5439,11 +5441,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 673;
-			Match(KPI_TREND_EXPRESSION_PROPERTY);
 			State = 674;
-			Match(EQ);
+			Match(KPI_TREND_EXPRESSION_PROPERTY);
 			State = 675;
+			Match(EQ);
+			State = 676;
 			ddlExprOrBlank();
 			}
 		}
@@ -5484,11 +5486,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 677;
-			Match(KPI_TARGET_EXPRESSION_PROPERTY);
 			State = 678;
-			Match(EQ);
+			Match(KPI_TARGET_EXPRESSION_PROPERTY);
 			State = 679;
+			Match(EQ);
+			State = 680;
 			ddlExprOrBlank();
 			}
 		}
@@ -5529,11 +5531,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 681;
-			Match(DESCRIPTION_PROPERTY);
 			State = 682;
-			Match(EQ);
+			Match(DESCRIPTION_PROPERTY);
 			State = 683;
+			Match(EQ);
+			State = 684;
 			literal();
 			}
 		}
@@ -5574,11 +5576,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 685;
-			Match(DISPLAY_FOLDER_PROPERTY);
 			State = 686;
-			Match(EQ);
+			Match(DISPLAY_FOLDER_PROPERTY);
 			State = 687;
+			Match(EQ);
+			State = 688;
 			literal();
 			}
 		}
@@ -5619,11 +5621,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 689;
-			Match(KPI_STATUS_DESCRIPTION_PROPERTY);
 			State = 690;
-			Match(EQ);
+			Match(KPI_STATUS_DESCRIPTION_PROPERTY);
 			State = 691;
+			Match(EQ);
+			State = 692;
 			literal();
 			}
 		}
@@ -5664,11 +5666,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 693;
-			Match(KPI_STATUS_GRAPHIC_PROPERTY);
 			State = 694;
-			Match(EQ);
+			Match(KPI_STATUS_GRAPHIC_PROPERTY);
 			State = 695;
+			Match(EQ);
+			State = 696;
 			literal();
 			}
 		}
@@ -5709,11 +5711,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 697;
-			Match(KPI_TREND_DESCRIPTION_PROPERTY);
 			State = 698;
-			Match(EQ);
+			Match(KPI_TREND_DESCRIPTION_PROPERTY);
 			State = 699;
+			Match(EQ);
+			State = 700;
 			literal();
 			}
 		}
@@ -5754,11 +5756,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 701;
-			Match(KPI_TREND_GRAPHIC_PROPERTY);
 			State = 702;
-			Match(EQ);
+			Match(KPI_TREND_GRAPHIC_PROPERTY);
 			State = 703;
+			Match(EQ);
+			State = 704;
 			literal();
 			}
 		}
@@ -5799,11 +5801,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 705;
-			Match(KPI_TARGET_DESCRIPTION_PROPERTY);
 			State = 706;
-			Match(EQ);
+			Match(KPI_TARGET_DESCRIPTION_PROPERTY);
 			State = 707;
+			Match(EQ);
+			State = 708;
 			literal();
 			}
 		}
@@ -5844,11 +5846,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 709;
-			Match(KPI_TARGET_FORMAT_STRING_PROPERTY);
 			State = 710;
-			Match(EQ);
+			Match(KPI_TARGET_FORMAT_STRING_PROPERTY);
 			State = 711;
+			Match(EQ);
+			State = 712;
 			literal();
 			}
 		}
@@ -5889,11 +5891,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 713;
-			Match(DATA_TYPE_PROPERTY);
 			State = 714;
-			Match(EQ);
+			Match(DATA_TYPE_PROPERTY);
 			State = 715;
+			Match(EQ);
+			State = 716;
 			keyword();
 			}
 		}
@@ -5934,11 +5936,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 717;
-			Match(VISIBLE_PROPERTY);
 			State = 718;
-			Match(EQ);
+			Match(VISIBLE_PROPERTY);
 			State = 719;
+			Match(EQ);
+			State = 720;
 			literal();
 			}
 		}
@@ -5979,11 +5981,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 721;
-			Match(PRECEDENCE_PROPERTY);
 			State = 722;
-			Match(EQ);
+			Match(PRECEDENCE_PROPERTY);
 			State = 723;
+			Match(EQ);
+			State = 724;
 			literal();
 			}
 		}
@@ -6024,11 +6026,11 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 725;
-			Match(ORDINAL_PROPERTY);
 			State = 726;
-			Match(EQ);
+			Match(ORDINAL_PROPERTY);
 			State = 727;
+			Match(EQ);
+			State = 728;
 			literal();
 			}
 		}
@@ -6110,118 +6112,118 @@ public partial class DaxParser : DaxParserBase {
 		DdlPropertyContext _localctx = new DdlPropertyContext(Context, State);
 		EnterRule(_localctx, 180, RULE_ddlProperty);
 		try {
-			State = 745;
+			State = 746;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case DETAILROWS_KEYWORD:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 729;
+				State = 730;
 				ddlPropertyDetailRows();
 				}
 				break;
 			case FORMAT_STRING_PROPERTY:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 730;
+				State = 731;
 				ddlPropertyFormatString();
 				}
 				break;
 			case KPI_STATUS_EXPRESSION_PROPERTY:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 731;
+				State = 732;
 				ddlPropertyKpiStatusExpression();
 				}
 				break;
 			case KPI_TREND_EXPRESSION_PROPERTY:
 				EnterOuterAlt(_localctx, 4);
 				{
-				State = 732;
+				State = 733;
 				ddlPropertyKpiTrendExpression();
 				}
 				break;
 			case KPI_TARGET_EXPRESSION_PROPERTY:
 				EnterOuterAlt(_localctx, 5);
 				{
-				State = 733;
+				State = 734;
 				ddlPropertyKpiTargetExpression();
 				}
 				break;
 			case DESCRIPTION_PROPERTY:
 				EnterOuterAlt(_localctx, 6);
 				{
-				State = 734;
+				State = 735;
 				ddlPropertyDescription();
 				}
 				break;
 			case DISPLAY_FOLDER_PROPERTY:
 				EnterOuterAlt(_localctx, 7);
 				{
-				State = 735;
+				State = 736;
 				ddlPropertyDisplayFolder();
 				}
 				break;
 			case KPI_STATUS_DESCRIPTION_PROPERTY:
 				EnterOuterAlt(_localctx, 8);
 				{
-				State = 736;
+				State = 737;
 				ddlPropertyKpiStatusDescription();
 				}
 				break;
 			case KPI_STATUS_GRAPHIC_PROPERTY:
 				EnterOuterAlt(_localctx, 9);
 				{
-				State = 737;
+				State = 738;
 				ddlPropertyKpiStatusGraphic();
 				}
 				break;
 			case KPI_TREND_DESCRIPTION_PROPERTY:
 				EnterOuterAlt(_localctx, 10);
 				{
-				State = 738;
+				State = 739;
 				ddlPropertyKpiTrendDescription();
 				}
 				break;
 			case KPI_TREND_GRAPHIC_PROPERTY:
 				EnterOuterAlt(_localctx, 11);
 				{
-				State = 739;
+				State = 740;
 				ddlPropertyKpiTrendGraphic();
 				}
 				break;
 			case KPI_TARGET_DESCRIPTION_PROPERTY:
 				EnterOuterAlt(_localctx, 12);
 				{
-				State = 740;
+				State = 741;
 				ddlPropertyKpiTargetDescription();
 				}
 				break;
 			case KPI_TARGET_FORMAT_STRING_PROPERTY:
 				EnterOuterAlt(_localctx, 13);
 				{
-				State = 741;
+				State = 742;
 				ddlPropertyKpiTargetFormatString();
 				}
 				break;
 			case DATA_TYPE_PROPERTY:
 				EnterOuterAlt(_localctx, 14);
 				{
-				State = 742;
+				State = 743;
 				ddlPropertyDataType();
 				}
 				break;
 			case VISIBLE_PROPERTY:
 				EnterOuterAlt(_localctx, 15);
 				{
-				State = 743;
+				State = 744;
 				ddlPropertyVisible();
 				}
 				break;
 			case PRECEDENCE_PROPERTY:
 				EnterOuterAlt(_localctx, 16);
 				{
-				State = 744;
+				State = 745;
 				ddlPropertyPrecedence();
 				}
 				break;
@@ -6268,27 +6270,27 @@ public partial class DaxParser : DaxParserBase {
 		DdlCalcItemPropertyContext _localctx = new DdlCalcItemPropertyContext(Context, State);
 		EnterRule(_localctx, 182, RULE_ddlCalcItemProperty);
 		try {
-			State = 750;
+			State = 751;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case FORMAT_STRING_PROPERTY:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 747;
+				State = 748;
 				ddlPropertyFormatString();
 				}
 				break;
 			case DESCRIPTION_PROPERTY:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 748;
+				State = 749;
 				ddlPropertyDescription();
 				}
 				break;
 			case ORDINAL_PROPERTY:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 749;
+				State = 750;
 				ddlPropertyOrdinal();
 				}
 				break;
@@ -6335,17 +6337,17 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 753;
+			State = 754;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			do {
 				{
 				{
-				State = 752;
+				State = 753;
 				ddlProperty();
 				}
 				}
-				State = 755;
+				State = 756;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			} while ( _la==DETAILROWS_KEYWORD || ((((_la - 102)) & ~0x3f) == 0 && ((1L << (_la - 102)) & 32767L) != 0) );
@@ -6390,17 +6392,17 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 758;
+			State = 759;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			do {
 				{
 				{
-				State = 757;
+				State = 758;
 				ddlCalcItemProperty();
 				}
 				}
-				State = 760;
+				State = 761;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			} while ( ((((_la - 103)) & ~0x3f) == 0 && ((1L << (_la - 103)) & 16387L) != 0) );
@@ -6460,58 +6462,58 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 767;
+			State = 768;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case MEASURE:
 				{
-				State = 762;
+				State = 763;
 				ddlMeasureDeclaration();
 				}
 				break;
 			case COLUMN:
 				{
-				State = 763;
+				State = 764;
 				ddlColumnDeclaration();
 				}
 				break;
 			case TABLE:
 				{
-				State = 764;
+				State = 765;
 				ddlTableDeclaration();
 				}
 				break;
 			case FUNCTION:
 				{
-				State = 765;
+				State = 766;
 				ddlFunctionDeclaration();
 				}
 				break;
 			case CALCULATION_GROUP:
 				{
-				State = 766;
+				State = 767;
 				ddlCalcGroupDeclaration();
 				}
 				break;
 			default:
 				throw new NoViableAltException(this);
 			}
-			State = 770;
+			State = 771;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			if (_la==DETAILROWS_KEYWORD || ((((_la - 102)) & ~0x3f) == 0 && ((1L << (_la - 102)) & 32767L) != 0)) {
 				{
-				State = 769;
+				State = 770;
 				ddlProperties();
 				}
 			}
 
-			State = 773;
+			State = 774;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			if (_la==CALCULATION_ITEM) {
 				{
-				State = 772;
+				State = 773;
 				ddlCalcItemDeclarations();
 				}
 			}
@@ -6558,21 +6560,21 @@ public partial class DaxParser : DaxParserBase {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 778;
+			State = 779;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & 6016L) != 0)) {
 				{
 				{
-				State = 775;
+				State = 776;
 				ddlObjDefinition();
 				}
 				}
-				State = 780;
+				State = 781;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
-			State = 781;
+			State = 782;
 			Match(Eof);
 			}
 		}
@@ -6591,19 +6593,20 @@ public partial class DaxParser : DaxParserBase {
 		switch (ruleIndex) {
 		case 24: return expr_sempred((ExprContext)_localctx, predIndex);
 		case 26: return exprList_sempred((ExprListContext)_localctx, predIndex);
+		case 72: return ddlExprOrBlank_sempred((DdlExprOrBlankContext)_localctx, predIndex);
 		}
 		return true;
 	}
 	private bool expr_sempred(ExprContext _localctx, int predIndex) {
 		switch (predIndex) {
-		case 0: return Precpred(Context, 18);
-		case 1: return Precpred(Context, 17);
+		case 0: return Precpred(Context, 19);
+		case 1: return Precpred(Context, 18);
 		case 2: return Precpred(Context, 16);
 		case 3: return Precpred(Context, 15);
 		case 4: return Precpred(Context, 14);
-		case 5: return Precpred(Context, 13);
-		case 6: return Precpred(Context, 11);
-		case 7: return Precpred(Context, 10);
+		case 5: return Precpred(Context, 12);
+		case 6: return Precpred(Context, 10);
+		case 7: return Precpred(Context, 9);
 		}
 		return true;
 	}
@@ -6613,9 +6616,15 @@ public partial class DaxParser : DaxParserBase {
 		}
 		return true;
 	}
+	private bool ddlExprOrBlank_sempred(DdlExprOrBlankContext _localctx, int predIndex) {
+		switch (predIndex) {
+		case 9: return TokenStream.LA(2) != EQ || !Dax.Analyzer.Parser.DaxParserHelper.IsProperty(TokenStream.LT(1));
+		}
+		return true;
+	}
 
 	private static int[] _serializedATN = {
-		4,1,155,784,2,0,7,0,2,1,7,1,2,2,7,2,2,3,7,3,2,4,7,4,2,5,7,5,2,6,7,6,2,
+		4,1,155,785,2,0,7,0,2,1,7,1,2,2,7,2,2,3,7,3,2,4,7,4,2,5,7,5,2,6,7,6,2,
 		7,7,7,2,8,7,8,2,9,7,9,2,10,7,10,2,11,7,11,2,12,7,12,2,13,7,13,2,14,7,14,
 		2,15,7,15,2,16,7,16,2,17,7,17,2,18,7,18,2,19,7,19,2,20,7,20,2,21,7,21,
 		2,22,7,22,2,23,7,23,2,24,7,24,2,25,7,25,2,26,7,26,2,27,7,27,2,28,7,28,
@@ -6665,19 +6674,19 @@ public partial class DaxParser : DaxParserBase {
 		1,66,3,66,621,8,66,1,66,3,66,624,8,66,1,67,1,67,1,67,3,67,629,8,67,1,67,
 		1,67,3,67,633,8,67,1,68,1,68,1,68,5,68,638,8,68,10,68,12,68,641,9,68,3,
 		68,643,8,68,1,69,1,69,1,69,1,69,1,69,1,69,1,70,1,70,1,70,1,71,3,71,655,
-		8,71,1,71,1,71,1,72,3,72,660,8,72,1,73,1,73,1,73,1,73,1,74,1,74,1,74,1,
-		74,1,75,1,75,1,75,1,75,1,76,1,76,1,76,1,76,1,77,1,77,1,77,1,77,1,78,1,
-		78,1,78,1,78,1,79,1,79,1,79,1,79,1,80,1,80,1,80,1,80,1,81,1,81,1,81,1,
-		81,1,82,1,82,1,82,1,82,1,83,1,83,1,83,1,83,1,84,1,84,1,84,1,84,1,85,1,
-		85,1,85,1,85,1,86,1,86,1,86,1,86,1,87,1,87,1,87,1,87,1,88,1,88,1,88,1,
-		88,1,89,1,89,1,89,1,89,1,90,1,90,1,90,1,90,1,90,1,90,1,90,1,90,1,90,1,
-		90,1,90,1,90,1,90,1,90,1,90,1,90,3,90,746,8,90,1,91,1,91,1,91,3,91,751,
-		8,91,1,92,4,92,754,8,92,11,92,12,92,755,1,93,4,93,759,8,93,11,93,12,93,
-		760,1,94,1,94,1,94,1,94,1,94,3,94,768,8,94,1,94,3,94,771,8,94,1,94,3,94,
-		774,8,94,1,95,5,95,777,8,95,10,95,12,95,780,9,95,1,95,1,95,1,95,0,1,48,
-		96,0,2,4,6,8,10,12,14,16,18,20,22,24,26,28,30,32,34,36,38,40,42,44,46,
-		48,50,52,54,56,58,60,62,64,66,68,70,72,74,76,78,80,82,84,86,88,90,92,94,
-		96,98,100,102,104,106,108,110,112,114,116,118,120,122,124,126,128,130,
+		8,71,1,71,1,71,1,72,1,72,3,72,661,8,72,1,73,1,73,1,73,1,73,1,74,1,74,1,
+		74,1,74,1,75,1,75,1,75,1,75,1,76,1,76,1,76,1,76,1,77,1,77,1,77,1,77,1,
+		78,1,78,1,78,1,78,1,79,1,79,1,79,1,79,1,80,1,80,1,80,1,80,1,81,1,81,1,
+		81,1,81,1,82,1,82,1,82,1,82,1,83,1,83,1,83,1,83,1,84,1,84,1,84,1,84,1,
+		85,1,85,1,85,1,85,1,86,1,86,1,86,1,86,1,87,1,87,1,87,1,87,1,88,1,88,1,
+		88,1,88,1,89,1,89,1,89,1,89,1,90,1,90,1,90,1,90,1,90,1,90,1,90,1,90,1,
+		90,1,90,1,90,1,90,1,90,1,90,1,90,1,90,3,90,747,8,90,1,91,1,91,1,91,3,91,
+		752,8,91,1,92,4,92,755,8,92,11,92,12,92,756,1,93,4,93,760,8,93,11,93,12,
+		93,761,1,94,1,94,1,94,1,94,1,94,3,94,769,8,94,1,94,3,94,772,8,94,1,94,
+		3,94,775,8,94,1,95,5,95,778,8,95,10,95,12,95,781,9,95,1,95,1,95,1,95,0,
+		1,48,96,0,2,4,6,8,10,12,14,16,18,20,22,24,26,28,30,32,34,36,38,40,42,44,
+		46,48,50,52,54,56,58,60,62,64,66,68,70,72,74,76,78,80,82,84,86,88,90,92,
+		94,96,98,100,102,104,106,108,110,112,114,116,118,120,122,124,126,128,130,
 		132,134,136,138,140,142,144,146,148,150,152,154,156,158,160,162,164,166,
 		168,170,172,174,176,178,180,182,184,186,188,190,0,28,2,0,28,28,56,57,1,
 		0,120,121,3,0,43,50,78,79,81,81,1,0,38,42,2,0,39,39,51,51,1,0,24,25,1,
@@ -6685,7 +6694,7 @@ public partial class DaxParser : DaxParserBase {
 		1,0,58,59,2,0,7,9,88,91,1,0,92,94,1,0,95,96,1,0,97,99,1,0,133,134,1,0,
 		135,136,2,0,139,142,145,147,7,0,13,13,28,28,30,37,43,43,53,54,56,58,88,
 		88,4,0,6,6,10,11,13,13,102,117,5,0,60,63,66,68,71,77,80,80,82,83,1,0,64,
-		65,1,0,123,125,2,0,9,9,71,77,2,0,45,49,78,80,1,0,82,83,812,0,204,1,0,0,
+		65,1,0,123,125,2,0,9,9,71,77,2,0,45,49,78,80,1,0,82,83,813,0,204,1,0,0,
 		0,2,209,1,0,0,0,4,211,1,0,0,0,6,213,1,0,0,0,8,219,1,0,0,0,10,229,1,0,0,
 		0,12,231,1,0,0,0,14,233,1,0,0,0,16,235,1,0,0,0,18,237,1,0,0,0,20,239,1,
 		0,0,0,22,241,1,0,0,0,24,243,1,0,0,0,26,245,1,0,0,0,28,247,1,0,0,0,30,249,
@@ -6701,12 +6710,12 @@ public partial class DaxParser : DaxParserBase {
 		0,0,0,116,567,1,0,0,0,118,571,1,0,0,0,120,581,1,0,0,0,122,591,1,0,0,0,
 		124,600,1,0,0,0,126,610,1,0,0,0,128,612,1,0,0,0,130,614,1,0,0,0,132,617,
 		1,0,0,0,134,625,1,0,0,0,136,642,1,0,0,0,138,644,1,0,0,0,140,650,1,0,0,
-		0,142,654,1,0,0,0,144,659,1,0,0,0,146,661,1,0,0,0,148,665,1,0,0,0,150,
-		669,1,0,0,0,152,673,1,0,0,0,154,677,1,0,0,0,156,681,1,0,0,0,158,685,1,
-		0,0,0,160,689,1,0,0,0,162,693,1,0,0,0,164,697,1,0,0,0,166,701,1,0,0,0,
-		168,705,1,0,0,0,170,709,1,0,0,0,172,713,1,0,0,0,174,717,1,0,0,0,176,721,
-		1,0,0,0,178,725,1,0,0,0,180,745,1,0,0,0,182,750,1,0,0,0,184,753,1,0,0,
-		0,186,758,1,0,0,0,188,767,1,0,0,0,190,778,1,0,0,0,192,193,3,2,1,0,193,
+		0,142,654,1,0,0,0,144,660,1,0,0,0,146,662,1,0,0,0,148,666,1,0,0,0,150,
+		670,1,0,0,0,152,674,1,0,0,0,154,678,1,0,0,0,156,682,1,0,0,0,158,686,1,
+		0,0,0,160,690,1,0,0,0,162,694,1,0,0,0,164,698,1,0,0,0,166,702,1,0,0,0,
+		168,706,1,0,0,0,170,710,1,0,0,0,172,714,1,0,0,0,174,718,1,0,0,0,176,722,
+		1,0,0,0,178,726,1,0,0,0,180,746,1,0,0,0,182,751,1,0,0,0,184,754,1,0,0,
+		0,186,759,1,0,0,0,188,768,1,0,0,0,190,779,1,0,0,0,192,193,3,2,1,0,193,
 		194,3,50,25,0,194,205,1,0,0,0,195,196,5,4,0,0,196,197,5,129,0,0,197,200,
 		3,52,26,0,198,199,5,131,0,0,199,201,3,44,22,0,200,198,1,0,0,0,200,201,
 		1,0,0,0,201,202,1,0,0,0,202,203,5,130,0,0,203,205,1,0,0,0,204,192,1,0,
@@ -6740,23 +6749,23 @@ public partial class DaxParser : DaxParserBase {
 		5,131,0,0,295,297,3,8,4,0,296,294,1,0,0,0,297,300,1,0,0,0,298,296,1,0,
 		0,0,298,299,1,0,0,0,299,302,1,0,0,0,300,298,1,0,0,0,301,293,1,0,0,0,301,
 		302,1,0,0,0,302,303,1,0,0,0,303,304,5,128,0,0,304,47,1,0,0,0,305,306,6,
-		24,-1,0,306,307,7,17,0,0,307,336,3,48,24,19,308,309,5,22,0,0,309,336,3,
-		48,24,12,310,311,3,50,25,0,311,312,5,23,0,0,312,313,3,48,24,9,313,336,
-		1,0,0,0,314,336,3,10,5,0,315,316,3,70,35,0,316,317,3,50,25,0,317,336,1,
-		0,0,0,318,336,3,0,0,0,319,336,3,56,28,0,320,322,5,129,0,0,321,323,3,48,
-		24,0,322,321,1,0,0,0,322,323,1,0,0,0,323,324,1,0,0,0,324,336,5,130,0,0,
-		325,327,3,60,30,0,326,325,1,0,0,0,327,328,1,0,0,0,328,326,1,0,0,0,328,
-		329,1,0,0,0,329,330,1,0,0,0,330,331,5,20,0,0,331,332,3,48,24,3,332,336,
-		1,0,0,0,333,336,3,62,31,0,334,336,3,70,35,0,335,305,1,0,0,0,335,308,1,
-		0,0,0,335,310,1,0,0,0,335,314,1,0,0,0,335,315,1,0,0,0,335,318,1,0,0,0,
-		335,319,1,0,0,0,335,320,1,0,0,0,335,326,1,0,0,0,335,333,1,0,0,0,335,334,
-		1,0,0,0,336,363,1,0,0,0,337,338,10,18,0,0,338,339,5,137,0,0,339,362,3,
-		48,24,19,340,341,10,17,0,0,341,342,7,18,0,0,342,362,3,48,24,18,343,344,
+		24,-1,0,306,307,7,17,0,0,307,336,3,48,24,17,308,309,3,50,25,0,309,310,
+		5,23,0,0,310,311,3,48,24,13,311,336,1,0,0,0,312,313,5,22,0,0,313,336,3,
+		48,24,11,314,336,3,10,5,0,315,316,3,70,35,0,316,317,3,50,25,0,317,336,
+		1,0,0,0,318,336,3,0,0,0,319,336,3,56,28,0,320,322,5,129,0,0,321,323,3,
+		48,24,0,322,321,1,0,0,0,322,323,1,0,0,0,323,324,1,0,0,0,324,336,5,130,
+		0,0,325,327,3,60,30,0,326,325,1,0,0,0,327,328,1,0,0,0,328,326,1,0,0,0,
+		328,329,1,0,0,0,329,330,1,0,0,0,330,331,5,20,0,0,331,332,3,48,24,3,332,
+		336,1,0,0,0,333,336,3,62,31,0,334,336,3,70,35,0,335,305,1,0,0,0,335,308,
+		1,0,0,0,335,312,1,0,0,0,335,314,1,0,0,0,335,315,1,0,0,0,335,318,1,0,0,
+		0,335,319,1,0,0,0,335,320,1,0,0,0,335,326,1,0,0,0,335,333,1,0,0,0,335,
+		334,1,0,0,0,336,363,1,0,0,0,337,338,10,19,0,0,338,339,5,137,0,0,339,362,
+		3,48,24,20,340,341,10,18,0,0,341,342,7,18,0,0,342,362,3,48,24,19,343,344,
 		10,16,0,0,344,345,7,17,0,0,345,362,3,48,24,17,346,347,10,15,0,0,347,348,
-		5,138,0,0,348,362,3,48,24,16,349,350,10,14,0,0,350,351,7,19,0,0,351,362,
-		3,48,24,15,352,353,10,13,0,0,353,354,5,23,0,0,354,362,3,48,24,14,355,356,
-		10,11,0,0,356,357,5,143,0,0,357,362,3,48,24,12,358,359,10,10,0,0,359,360,
-		5,144,0,0,360,362,3,48,24,11,361,337,1,0,0,0,361,340,1,0,0,0,361,343,1,
+		5,138,0,0,348,362,3,48,24,16,349,350,10,14,0,0,350,351,5,23,0,0,351,362,
+		3,48,24,15,352,353,10,12,0,0,353,354,7,19,0,0,354,362,3,48,24,13,355,356,
+		10,10,0,0,356,357,5,143,0,0,357,362,3,48,24,11,358,359,10,9,0,0,359,360,
+		5,144,0,0,360,362,3,48,24,10,361,337,1,0,0,0,361,340,1,0,0,0,361,343,1,
 		0,0,0,361,346,1,0,0,0,361,349,1,0,0,0,361,352,1,0,0,0,361,355,1,0,0,0,
 		361,358,1,0,0,0,362,365,1,0,0,0,363,361,1,0,0,0,363,364,1,0,0,0,364,49,
 		1,0,0,0,365,363,1,0,0,0,366,368,5,129,0,0,367,369,3,48,24,0,368,367,1,
@@ -6839,47 +6848,48 @@ public partial class DaxParser : DaxParserBase {
 		644,645,5,129,0,0,645,646,3,136,68,0,646,647,5,130,0,0,647,648,5,150,0,
 		0,648,649,3,48,24,0,649,139,1,0,0,0,650,651,3,138,69,0,651,652,5,0,0,1,
 		652,141,1,0,0,0,653,655,3,48,24,0,654,653,1,0,0,0,654,655,1,0,0,0,655,
-		656,1,0,0,0,656,657,5,0,0,1,657,143,1,0,0,0,658,660,3,48,24,0,659,658,
-		1,0,0,0,659,660,1,0,0,0,660,145,1,0,0,0,661,662,5,13,0,0,662,663,5,140,
-		0,0,663,664,3,144,72,0,664,147,1,0,0,0,665,666,5,103,0,0,666,667,5,140,
-		0,0,667,668,3,144,72,0,668,149,1,0,0,0,669,670,5,107,0,0,670,671,5,140,
-		0,0,671,672,3,144,72,0,672,151,1,0,0,0,673,674,5,110,0,0,674,675,5,140,
-		0,0,675,676,3,144,72,0,676,153,1,0,0,0,677,678,5,113,0,0,678,679,5,140,
-		0,0,679,680,3,144,72,0,680,155,1,0,0,0,681,682,5,104,0,0,682,683,5,140,
-		0,0,683,684,3,10,5,0,684,157,1,0,0,0,685,686,5,102,0,0,686,687,5,140,0,
-		0,687,688,3,10,5,0,688,159,1,0,0,0,689,690,5,108,0,0,690,691,5,140,0,0,
-		691,692,3,10,5,0,692,161,1,0,0,0,693,694,5,109,0,0,694,695,5,140,0,0,695,
-		696,3,10,5,0,696,163,1,0,0,0,697,698,5,111,0,0,698,699,5,140,0,0,699,700,
-		3,10,5,0,700,165,1,0,0,0,701,702,5,112,0,0,702,703,5,140,0,0,703,704,3,
-		10,5,0,704,167,1,0,0,0,705,706,5,114,0,0,706,707,5,140,0,0,707,708,3,10,
-		5,0,708,169,1,0,0,0,709,710,5,115,0,0,710,711,5,140,0,0,711,712,3,10,5,
-		0,712,171,1,0,0,0,713,714,5,106,0,0,714,715,5,140,0,0,715,716,3,42,21,
-		0,716,173,1,0,0,0,717,718,5,105,0,0,718,719,5,140,0,0,719,720,3,10,5,0,
-		720,175,1,0,0,0,721,722,5,116,0,0,722,723,5,140,0,0,723,724,3,10,5,0,724,
-		177,1,0,0,0,725,726,5,117,0,0,726,727,5,140,0,0,727,728,3,10,5,0,728,179,
-		1,0,0,0,729,746,3,146,73,0,730,746,3,148,74,0,731,746,3,150,75,0,732,746,
-		3,152,76,0,733,746,3,154,77,0,734,746,3,156,78,0,735,746,3,158,79,0,736,
-		746,3,160,80,0,737,746,3,162,81,0,738,746,3,164,82,0,739,746,3,166,83,
-		0,740,746,3,168,84,0,741,746,3,170,85,0,742,746,3,172,86,0,743,746,3,174,
-		87,0,744,746,3,176,88,0,745,729,1,0,0,0,745,730,1,0,0,0,745,731,1,0,0,
-		0,745,732,1,0,0,0,745,733,1,0,0,0,745,734,1,0,0,0,745,735,1,0,0,0,745,
-		736,1,0,0,0,745,737,1,0,0,0,745,738,1,0,0,0,745,739,1,0,0,0,745,740,1,
-		0,0,0,745,741,1,0,0,0,745,742,1,0,0,0,745,743,1,0,0,0,745,744,1,0,0,0,
-		746,181,1,0,0,0,747,751,3,148,74,0,748,751,3,156,78,0,749,751,3,178,89,
-		0,750,747,1,0,0,0,750,748,1,0,0,0,750,749,1,0,0,0,751,183,1,0,0,0,752,
-		754,3,180,90,0,753,752,1,0,0,0,754,755,1,0,0,0,755,753,1,0,0,0,755,756,
-		1,0,0,0,756,185,1,0,0,0,757,759,3,182,91,0,758,757,1,0,0,0,759,760,1,0,
-		0,0,760,758,1,0,0,0,760,761,1,0,0,0,761,187,1,0,0,0,762,768,3,98,49,0,
-		763,768,3,100,50,0,764,768,3,102,51,0,765,768,3,104,52,0,766,768,3,108,
-		54,0,767,762,1,0,0,0,767,763,1,0,0,0,767,764,1,0,0,0,767,765,1,0,0,0,767,
-		766,1,0,0,0,768,770,1,0,0,0,769,771,3,184,92,0,770,769,1,0,0,0,770,771,
-		1,0,0,0,771,773,1,0,0,0,772,774,3,110,55,0,773,772,1,0,0,0,773,774,1,0,
-		0,0,774,189,1,0,0,0,775,777,3,188,94,0,776,775,1,0,0,0,777,780,1,0,0,0,
-		778,776,1,0,0,0,778,779,1,0,0,0,779,781,1,0,0,0,780,778,1,0,0,0,781,782,
-		5,0,0,1,782,191,1,0,0,0,65,200,204,209,219,222,229,279,287,298,301,322,
-		328,335,361,363,368,373,379,385,390,398,405,407,419,428,432,458,471,474,
-		481,484,488,492,494,499,506,517,547,554,563,565,569,578,588,594,597,600,
-		605,617,620,623,628,632,639,642,654,659,745,750,755,760,767,770,773,778
+		656,1,0,0,0,656,657,5,0,0,1,657,143,1,0,0,0,658,659,4,72,9,0,659,661,3,
+		48,24,0,660,658,1,0,0,0,660,661,1,0,0,0,661,145,1,0,0,0,662,663,5,13,0,
+		0,663,664,5,140,0,0,664,665,3,144,72,0,665,147,1,0,0,0,666,667,5,103,0,
+		0,667,668,5,140,0,0,668,669,3,144,72,0,669,149,1,0,0,0,670,671,5,107,0,
+		0,671,672,5,140,0,0,672,673,3,144,72,0,673,151,1,0,0,0,674,675,5,110,0,
+		0,675,676,5,140,0,0,676,677,3,144,72,0,677,153,1,0,0,0,678,679,5,113,0,
+		0,679,680,5,140,0,0,680,681,3,144,72,0,681,155,1,0,0,0,682,683,5,104,0,
+		0,683,684,5,140,0,0,684,685,3,10,5,0,685,157,1,0,0,0,686,687,5,102,0,0,
+		687,688,5,140,0,0,688,689,3,10,5,0,689,159,1,0,0,0,690,691,5,108,0,0,691,
+		692,5,140,0,0,692,693,3,10,5,0,693,161,1,0,0,0,694,695,5,109,0,0,695,696,
+		5,140,0,0,696,697,3,10,5,0,697,163,1,0,0,0,698,699,5,111,0,0,699,700,5,
+		140,0,0,700,701,3,10,5,0,701,165,1,0,0,0,702,703,5,112,0,0,703,704,5,140,
+		0,0,704,705,3,10,5,0,705,167,1,0,0,0,706,707,5,114,0,0,707,708,5,140,0,
+		0,708,709,3,10,5,0,709,169,1,0,0,0,710,711,5,115,0,0,711,712,5,140,0,0,
+		712,713,3,10,5,0,713,171,1,0,0,0,714,715,5,106,0,0,715,716,5,140,0,0,716,
+		717,3,42,21,0,717,173,1,0,0,0,718,719,5,105,0,0,719,720,5,140,0,0,720,
+		721,3,10,5,0,721,175,1,0,0,0,722,723,5,116,0,0,723,724,5,140,0,0,724,725,
+		3,10,5,0,725,177,1,0,0,0,726,727,5,117,0,0,727,728,5,140,0,0,728,729,3,
+		10,5,0,729,179,1,0,0,0,730,747,3,146,73,0,731,747,3,148,74,0,732,747,3,
+		150,75,0,733,747,3,152,76,0,734,747,3,154,77,0,735,747,3,156,78,0,736,
+		747,3,158,79,0,737,747,3,160,80,0,738,747,3,162,81,0,739,747,3,164,82,
+		0,740,747,3,166,83,0,741,747,3,168,84,0,742,747,3,170,85,0,743,747,3,172,
+		86,0,744,747,3,174,87,0,745,747,3,176,88,0,746,730,1,0,0,0,746,731,1,0,
+		0,0,746,732,1,0,0,0,746,733,1,0,0,0,746,734,1,0,0,0,746,735,1,0,0,0,746,
+		736,1,0,0,0,746,737,1,0,0,0,746,738,1,0,0,0,746,739,1,0,0,0,746,740,1,
+		0,0,0,746,741,1,0,0,0,746,742,1,0,0,0,746,743,1,0,0,0,746,744,1,0,0,0,
+		746,745,1,0,0,0,747,181,1,0,0,0,748,752,3,148,74,0,749,752,3,156,78,0,
+		750,752,3,178,89,0,751,748,1,0,0,0,751,749,1,0,0,0,751,750,1,0,0,0,752,
+		183,1,0,0,0,753,755,3,180,90,0,754,753,1,0,0,0,755,756,1,0,0,0,756,754,
+		1,0,0,0,756,757,1,0,0,0,757,185,1,0,0,0,758,760,3,182,91,0,759,758,1,0,
+		0,0,760,761,1,0,0,0,761,759,1,0,0,0,761,762,1,0,0,0,762,187,1,0,0,0,763,
+		769,3,98,49,0,764,769,3,100,50,0,765,769,3,102,51,0,766,769,3,104,52,0,
+		767,769,3,108,54,0,768,763,1,0,0,0,768,764,1,0,0,0,768,765,1,0,0,0,768,
+		766,1,0,0,0,768,767,1,0,0,0,769,771,1,0,0,0,770,772,3,184,92,0,771,770,
+		1,0,0,0,771,772,1,0,0,0,772,774,1,0,0,0,773,775,3,110,55,0,774,773,1,0,
+		0,0,774,775,1,0,0,0,775,189,1,0,0,0,776,778,3,188,94,0,777,776,1,0,0,0,
+		778,781,1,0,0,0,779,777,1,0,0,0,779,780,1,0,0,0,780,782,1,0,0,0,781,779,
+		1,0,0,0,782,783,5,0,0,1,783,191,1,0,0,0,65,200,204,209,219,222,229,279,
+		287,298,301,322,328,335,361,363,368,373,379,385,390,398,405,407,419,428,
+		432,458,471,474,481,484,488,492,494,499,506,517,547,554,563,565,569,578,
+		588,594,597,600,605,617,620,623,628,632,639,642,654,660,746,751,756,761,
+		768,771,774,779
 	};
 
 	public static readonly ATN _ATN =

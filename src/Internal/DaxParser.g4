@@ -62,17 +62,17 @@ dataTable : OPEN_CURLY rows+=dataRow (COMMA rows+=dataRow)* CLOSE_CURLY;
 dataRow : OPEN_CURLY (cells+=literalOrBlank (COMMA cells+=literalOrBlank)*)? CLOSE_CURLY;
 
 expr
-    : op=(PLUS | MINUS) expr                                        # unaryExpr
-    | left=expr op=POW right=expr                                   # binaryExpr
+    : left=expr op=POW right=expr                                   # binaryExpr
     | left=expr op=(MULT | DIV) right=expr                          # binaryExpr
+    | op=(PLUS | MINUS) expr                                        # unaryExpr
     | left=expr op=(PLUS | MINUS) right=expr                        # binaryExpr
     | left=expr op=CONC right=expr                                  # binaryExpr
-    | left=expr op=(EQ | STRICTEQ | NE | L | G | LE | GE) right=expr # binaryExpr
     | left=expr IN table=expr                                       # inExpr
+    | tupleExpr IN table=expr                                       # inExpr
+    | left=expr op=(EQ | STRICTEQ | NE | L | G | LE | GE) right=expr # binaryExpr
     | op=NOT expr                                                   # unaryExpr
     | left=expr op=AND right=expr                                   # binaryExpr
     | left=expr op=OR right=expr                                    # binaryExpr
-    | tupleExpr IN table=expr                                       # inExpr
     | literal                                                       # literalExpr
     | columnOrMeasure tupleExpr                                     # calcShortcutExpr
     | functionCall                                                  # functionCallExpr
@@ -192,7 +192,7 @@ udfObjectExpr : udfExpr EOF;
 
 objectExpr : expr? EOF;
 
-ddlExprOrBlank : expr?;
+ddlExprOrBlank : ({TokenStream.LA(2) != EQ || !Dax.Analyzer.Parser.DaxParserHelper.IsProperty(TokenStream.LT(1))}? expr)?;
 
 ddlPropertyDetailRows : DETAILROWS_KEYWORD EQ ddlExprOrBlank;
 

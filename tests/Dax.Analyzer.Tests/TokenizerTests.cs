@@ -21,6 +21,7 @@ public class TokenizerTests
     [Theory]
     [InlineData("IF([Total] > 1.5, 2) -- x", DaxLocale.US)]
     [InlineData("IF([Total] > 1,5; 2) -- x", DaxLocale.NonUS)]
+    [InlineData("IF([Total] > 1,; 2) -- x", DaxLocale.NonUS)]
     public void TokenizesVisibleTokensWithLexerTypesInEitherLocale(string dax, DaxLocale locale)
     {
         var tokens = DaxTokenizer.Tokenize(dax, locale, includeHidden: false, useLegacyTypes: true);
