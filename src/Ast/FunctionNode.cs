@@ -96,6 +96,8 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         {
             ReturnValue.Table or ReturnValue.SingleColumnTable => GetTableResult(parameters),
             ReturnValue.TableOrScalar => count > 0 ? Args[0].Result : DaxResult.UnknownScalar,
+            ReturnValue.None when IsRollup(Function) => DaxResult.TableFactory.Columns(Enumerable.Range(0, count).Where(i => GetKind(parameters[i]!) is Kind.Column or Kind.Name)
+                .SelectMany(i => Args[i] is ColumnNameNode name ? [new DaxColumn(name, DataType.Boolean)] : Args[i].IsColumn(out var column) ? [column!] : Args[i].Result.Columns)),
             ReturnValue.None => DaxResult.UnknownScalar,
             _ => GetScalarResult(metadata, count, transition)
         };
@@ -129,14 +131,14 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         }
         else if (parameter.Iterator && kind == Kind.Column)
         {
-            // FIRSTNONBLANK and LASTNONBLANK iterate the values of a column.
+            // FIRSTNONBLANK and LASTNONBLANK iterate the values of a column or a one-column table.
             Visitor.PushRule(EvaluationRuleType.Aggregate);
             table = VisitArg(i);
             Visitor.PopRule();
             if (table.IsColumn(out var column))
                 table.Result = DaxResult.TableFactory.Column(column);
             else
-                ValidateArg(i, ArgType.ColumnRef);
+                ValidateArg(i, ArgType.ColumnRefOrTableExpr);
         }
         else if (parameter.Iterator)
         {
@@ -185,14 +187,17 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         }
         else if (kind is Kind.Column or Kind.TableOrColumn)
         {
-            // Columns passed as such need no row context; group-by columns come from the table.
-            if (Function is DaxFunction.SUMMARIZE or DaxFunction.GROUPBY)
-                Visitor.PushGroupingRule(Args[0].Result, RelatedColumnRefs.AllowUnqualified);
+            // Columns passed as such need no row context; group-by columns come from the table,
+            // also inside a rollup.
+            var grouping = Function is DaxFunction.SUMMARIZE or DaxFunction.GROUPBY ? Args[0].Result
+                : Function == DaxFunction.ADDMISSINGITEMS ? table?.Result : IsRollup(Function) ? Visitor.CurrentRule.GroupingTable : null;
+            if (grouping is not null)
+                Visitor.PushGroupingRule(grouping, RelatedColumnRefs.AllowUnqualified);
             else
                 Visitor.PushRule(Function == DaxFunction.RELATED ? EvaluationRuleType.Related : EvaluationRuleType.Aggregate);
             VisitArg(i, parameter.Optional);
             Visitor.PopRule();
-            if (kind == Kind.Column && !Args[i].IsBlank())
+            if (kind == Kind.Column && !Args[i].IsBlank() && !(parameter.Name.StartsWith("GroupBy") && Args[i] is FunctionNode rollup && IsRollup(rollup.Function)))
                 ValidateArg(i, ArgType.ColumnRef);
         }
         else if (kind == Kind.Table)
@@ -223,15 +228,27 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
     private ParameterMetadata? GetParameter(FunctionMetadata metadata, int i)
     {
         var parameters = metadata.Parameters;
+        // ADDMISSINGITEMS takes columns up to its table, then group-by columns and filter tables; the
+        // subtotal rollups take a column and its name in turn, with filters before and between.
+        if (Function == DaxFunction.ADDMISSINGITEMS)
+        {
+            var table = Enumerable.Range(0, ArgCount).FirstOrDefault(a => CstArgs[a] is not DaxParser.ColumnOrMeasureRefExprContext, ArgCount);
+            return parameters[i < table ? 0 : i == table ? 1 : IsColumnArg(i) ? 2 : 3];
+        }
+        if (Function is DaxFunction.ROLLUPADDISSUBTOTAL or DaxFunction.ROLLUPISSUBTOTAL)
+            return !IsColumnArg(i) && !IsNameArg(i) ? parameters[i == 0 ? 0 : 3] : parameters[Enumerable.Range(0, i).Count(a => IsColumnArg(a) || IsNameArg(a)) % 2 + 1];
         var first = Array.FindIndex(parameters, p => p.Repeatable);
+        // A date string last in place of the optional filter is the year end date after it.
+        if ((first < 0 || i < first) && i == ArgCount - 1 && i + 1 < parameters.Length && parameters[i].Optional && GetKind(parameters[i]) == Kind.Filter && IsNameArg(i))
+            return parameters[i + 1];
         if (first < 0 || i < first)
             return i < parameters.Length ? parameters[i] : null;
 
         var group = parameters.Skip(first).TakeWhile(p => p.Repeatable).ToArray();
         // Parameters after the group, such as SWITCH's Else, take the last arguments when the
-        // groups before them are complete.
+        // groups before them are complete; a column stays in a group of one, as LINEST's.
         var trailing = parameters.Length - first - group.Length;
-        if (trailing > 0 && i >= ArgCount - trailing && (ArgCount - first - trailing) % group.Length == 0)
+        if (trailing > 0 && i >= ArgCount - trailing && ArgCount - first - trailing is > 0 and var rest && rest % group.Length == 0 && (group.Length > 1 || !IsColumnArg(i)))
             return parameters[parameters.Length - (ArgCount - i)];
         var name = Array.FindIndex(group, p => GetKind(p) == Kind.Name);
         if (name < 0 || !group[name].Optional)
@@ -240,11 +257,15 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
             return group[name];
         if (i > first && IsNameArg(i - 1) && name + 1 < group.Length)
             return group[name + 1];
-        var column = CstArgs[i] is DaxParser.ColumnOrMeasureRefExprContext;
+        var column = IsColumnArg(i);
         return group.FirstOrDefault(p => GetKind(p) != Kind.Name && (GetKind(p) == Kind.Column) == column) ?? group[Math.Min(name + 1, group.Length - 1)];
     }
 
     private bool IsNameArg(int i) => CstArgs[i] is DaxParser.LiteralExprContext { Start.Type: DaxParser.STRING_LITERAL };
+
+    private bool IsColumnArg(int i) => CstArgs[i] is DaxParser.ColumnOrMeasureRefExprContext || CstArgs[i] is DaxParser.FunctionCallExprContext f && IsRollup(f.Start.GetFunction());
+
+    private static bool IsRollup(DaxFunction function) => function is DaxFunction.ROLLUP or DaxFunction.ROLLUPGROUP or DaxFunction.ROLLUPADDISSUBTOTAL or DaxFunction.ROLLUPISSUBTOTAL;
 
     private static Kind GetKind(ParameterMetadata parameter)
     {
@@ -281,9 +302,11 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
         if (values.Count > 0 && !values.Contains(DataType.Automatic))
             return DaxResult.ScalarFactory.FromType(values.Aggregate(BinaryNodeHelper.DecayDataTypes));
 
-        // CALCULATE gives what its expression gives, and RELATED or LOOKUPVALUE their column's type.
-        return count > 0 && (transition || metadata.Returns == ReturnValue.AnyScalar && Args[0].IsColumnRef())
-            ? DaxResult.ScalarFactory.FromType(Args[0].Result.DataType)
+        // CALCULATE gives what its expression gives, as MAXX or FIRSTNONBLANKVALUE after the table
+        // they iterate, and RELATED or LOOKUPVALUE their column's type.
+        var expression = metadata.Parameters.FirstOrDefault()?.Iterator == true ? 1 : 0;
+        return count > expression && (transition || metadata.Returns == ReturnValue.AnyScalar && (expression > 0 || Args[0].IsColumnRef()))
+            ? DaxResult.ScalarFactory.FromType(Args[expression].Result.DataType)
             : DaxResult.ScalarFactory.FromType(metadata.Returns.DataTypeFromReturnValue());
     }
 
@@ -300,6 +323,11 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
                 Visitor.SemanticError(SemanticErrors.CurrentGroupUsage, Context);
             return rule is null ? DaxResult.UnknownTable : DaxResult.TableFactory.Table(rule.GroupingTable);
         }
+
+        if (Function is DaxFunction.CALENDAR or DaxFunction.CALENDARAUTO)
+            return DaxResult.TableFactory.Column(new DaxColumn("Date", DataType.DateTime));
+        if (Function == DaxFunction.GENERATESERIES && parameters.Length > 1)
+            return DaxResult.TableFactory.Column(new DaxColumn("Value", Args.Take(parameters.Length).Select(a => a.Result.DataType).Aggregate(BinaryNodeHelper.DecayDataTypes)));
 
         var grouping = Function is DaxFunction.SELECTCOLUMNS or DaxFunction.SUMMARIZE or DaxFunction.SUMMARIZECOLUMNS or DaxFunction.GROUPBY or DaxFunction.TREATAS;
         var setFunction = Function is DaxFunction.UNION or DaxFunction.INTERSECT or DaxFunction.EXCEPT;
@@ -322,17 +350,21 @@ public class FunctionNode : FunctionNodeBase<DaxParser.FunctionExprContext>
                 else
                     added.Add(new DaxColumn(name, Args[i + 1]));
             }
-            else if (kind is Kind.Column or Kind.TableOrColumn or Kind.Dates && Args[i].IsColumn(out var column))
+            else if ((kind is Kind.Column or Kind.TableOrColumn or Kind.Dates || Function == DaxFunction.SELECTCOLUMNS && i > 0 && !IsNameArg(i - 1)) && Args[i].IsColumn(out var column))
                 columns.Add(column);
+            else if (kind == Kind.Column && Args[i] is FunctionNode rollup && IsRollup(rollup.Function))
+                columns.AddRange(rollup.Result.Columns);
             else if (!grouping && Args[i].Result.IsTable && kind != Kind.Filter && !(setFunction && tables.Count > 0))
                 tables.Add(Args[i].Result);
         }
 
         if (tables.Count == 0 && columns.Count == 0 && added.Count == 0)
             return grouping ? DaxResult.TableFactory.Empty() : DaxResult.UnknownTable;
-        var result = tables.Count == 1 && columns.Count == 0
-            ? DaxResult.TableFactory.Table(tables[0])
-            : DaxResult.TableFactory.Columns(tables.SelectMany(t => t.Columns).Concat(columns));
+        // A natural join keeps its join columns once.
+        var all = tables.SelectMany(t => t.Columns).Concat(columns);
+        if (Function is DaxFunction.NATURALINNERJOIN or DaxFunction.NATURALLEFTOUTERJOIN)
+            all = all.DistinctBy(c => c.Name, StringComparer.OrdinalIgnoreCase);
+        var result = tables.Count == 1 ? DaxResult.TableFactory.Table(tables[0]) : DaxResult.TableFactory.Columns(all);
         result.Columns.AddRange(added);
         return result;
     }

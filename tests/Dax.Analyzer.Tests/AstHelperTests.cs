@@ -41,6 +41,9 @@ public class AstHelperTests
     [InlineData("measure", "CALCULATE([Total], Sales[Qty] IN {1, 2}, Product[Color] = \"Red\")")]
     [InlineData("column", "RELATED(Product[Color]) & Sales[Qty]")]
     [InlineData("table", "SUMMARIZECOLUMNS(Product[Color], \"T\", [Total])")]
+    [InlineData("table", "ADDMISSINGITEMS(Product[Color], SUMMARIZECOLUMNS(ROLLUPADDISSUBTOTAL(Product[Color], \"IsTotal\"), \"T\", [Total]), ROLLUPISSUBTOTAL(Product[Color], [IsTotal]))")]
+    [InlineData("table", "ADDCOLUMNS(CALENDAR(DATE(2024, 1, 1), DATE(2024, 12, 31)), \"Year\", YEAR([Date]))")]
+    [InlineData("table", "NATURALLEFTOUTERJOIN(VALUES(Product[Color]), ADDCOLUMNS(VALUES(Product[Color]), \"X\", 1))")]
     [InlineData("query", "DEFINE MEASURE Sales[M] = 1 VAR v = 2 TABLE T = {1} COLUMN Sales[C] = 3 FUNCTION F = (x : SCALAR VAL) => x + 1 "
         + "EVALUATE Sales ORDER BY Sales[Amount] DESC START AT 5")]
     [InlineData("udf", "(x : SCALAR VAL) => x + 1")]
