@@ -1,5 +1,5 @@
 // The example host: builds a small model through the TOM stand-in, analyses it with the library and
-// prints what comes back; a DAX expression on the command line is analysed as a measure of Sales.
+// prints what comes back; a DAX expression on the command line is analysed as a measure of Sales, or as a query.
 using Dax.Analyzer;
 using Microsoft.AnalysisServices.Tabular;
 
