@@ -306,6 +306,17 @@ public static class SemanticAnalyzerFixupExtension
             }
         }
 
+        if (measure.FormatStringDefinition is not null)
+        {
+            analyzer.ReanalyzeAffectedChain(new ReferencableObject(measure, ReferenceType.MeasureFormatString));
+            analyzer.ClearAnalysis(new ReferencingObject(measure, DaxProperty.MeasureFormatStringExpression));
+        }
+
+        if (measure.DetailRowsDefinition is not null)
+        {
+            analyzer.ClearAnalysis(new ReferencingObject(measure, DaxProperty.MeasureDetailRowsExpression));
+        }
+
         // The measure's dependents are reanalyzed first, then its own analysis is dropped.
         analyzer.ReanalyzeAffectedChain(measure);
         analyzer.ClearAnalysis(new ReferencingObject(measure, DaxProperty.MeasureExpression));

@@ -530,7 +530,7 @@ namespace Dax.Analyzer
                             }
 
                             // need to keep this in case the column/measure it references is also renamed!
-                            UpdateColumn(tableColumn, newName, newDataType, applyFixup, alwaysAddQuotes, alwaysFullyQualify, fixupApplier);
+                            UpdateColumn(tableColumn, tableColumn.Name, tableColumn.DataType, applyFixup, alwaysAddQuotes, alwaysFullyQualify, fixupApplier);
                         }
                     }
                 }
@@ -658,10 +658,10 @@ namespace Dax.Analyzer
                 foreach (var tableColumn in cTable.Columns.OfType<CalculatedTableColumn>())
                 {
                     var columnSource = tableColumn.GetColumnOrigin();
-                    // A source column that already starts with the new table name
+                    // A source column that already starts with the new table name and its bracket
                     // (case-insensitive) is treated as up to date. Columns whose origin cannot be
                     // resolved are skipped by the null-conditional comparison.
-                    if ((columnSource?.Table == table) && !tableColumn.SourceColumn.StartsWith(newName, StringComparison.OrdinalIgnoreCase))
+                    if ((columnSource?.Table == table) && !tableColumn.SourceColumn.StartsWith(newName + "[", StringComparison.OrdinalIgnoreCase))
                     {
                         // The column's own current name and type are passed, so only the source
                         // column text changes.
@@ -795,6 +795,12 @@ namespace Dax.Analyzer
             // through the resolver return to the outer object's context even when an exception
             // occurs.
             var lastRefObj = this.DependencyResolver.CurrentReferencingObject;
+            if (lastRefObj == null)
+            {
+                // a top-level analysis starts with no cycle found and an empty stack
+                this.DependencyResolver.Reset();
+            }
+
             this.DependencyResolver.CurrentReferencingObject = obj;
             try
             {

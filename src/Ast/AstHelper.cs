@@ -265,7 +265,7 @@ namespace Dax.Analyzer.Ast
 			else
 			{
 				// ToChar is inclusive, so an empty dax gives the span 0..-1.
-				ret.SemanticTree = new UnknownNode(null, 0, dax.Length - 1);
+				ret.SemanticTree = new UnknownNode(null, 0, (dax?.Length ?? 0) - 1);
 			}
 
 			ret.EvaluationResult = ret.SemanticTree.Result;

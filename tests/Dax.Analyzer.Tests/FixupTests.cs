@@ -91,6 +91,23 @@ public class FixupTests
         Assert.Contains(Analysis(analyzer, sales.Measures["Total"]).Messages, m => m.Message.Contains("String"));
     }
 
+    [Fact]
+    public void NewDataTypeKeepsTheNameAUserGaveACalculatedTableColumn()
+    {
+        var (model, sales, analyzer) = Analyzed(m => AddBig(m));
+        var qty = (CalculatedTableColumn)model.Tables["Big"].Columns["Qty"];
+        (qty.ColumnOrigin, qty.Name, qty.IsNameInferred) = (sales.Columns["Qty"], "My Qty", false);
+        AddMeasure(model, "Big Qty", "SUM(Big[My Qty])");
+        analyzer.Analyze(sales.Measures["Big Qty"]);
+
+        sales.Columns["Qty"].DataType = DataType.Double;
+        analyzer.UpdateColumn(sales.Columns["Qty"], "Qty", DataType.Double, true);
+        analyzer.ReanalyzeQueued();
+
+        Assert.Equal("SUM(Big[My Qty])", sales.Measures["Big Qty"].Expression);
+        AssertAllCurrent(analyzer);
+    }
+
     [Theory]
     [InlineData("Orders", "COUNTROWS('Orders') + COUNTROWS(Orders) + SUMX(Orders, Orders[Qty]) + [Total]", "Orders[Qty]")]
     [InlineData("O'Brien", "COUNTROWS('O''Brien') + COUNTROWS('O''Brien') + SUMX('O''Brien', 'O''Brien'[Qty]) + [Total]", "O'Brien[Qty]")]

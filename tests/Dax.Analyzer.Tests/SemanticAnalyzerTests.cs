@@ -162,6 +162,7 @@ public class SemanticAnalyzerTests
         var broken = new Measure { Name = "Broken", Expression = "SUM(Sales[Missing])" };
         sales.Measures.Add(broken);
         model.Relationships.Add(new SingleColumnRelationship { FromColumn = sales.Columns["Qty"], ToColumn = sales.Columns["Amount"] });
+        model.Tables["Calc"].CalculationGroup.CalculationItems.Add(new CalculationItem { Name = "New" }); // no expression yet
         var analyzer = new SemanticAnalyzer(model);
         analyzer.FullSemanticAnalysis(false);
 
@@ -170,6 +171,25 @@ public class SemanticAnalyzerTests
         var message = Assert.Single(analyzer.ObjectMessages);
         Assert.Equal(new ReferencingObject(broken, DaxProperty.MeasureExpression), message.ReferencingObject);
         Assert.Contains("same table", Assert.Single(analyzer.ModelErrorMessages).Message);
+    }
+
+    [Fact]
+    public void Cycles_AreReportedAndForgottenOnceMended()
+    {
+        var model = ExampleModel.Create();
+        var (a, b) = (new Measure { Name = "A", Expression = "[B] + 1" }, new Measure { Name = "B", Expression = "[A] + 1" });
+        model.Tables["Sales"].Measures.Add(a);
+        model.Tables["Sales"].Measures.Add(b);
+        var analyzer = new SemanticAnalyzer(model);
+        analyzer.FullSemanticAnalysis(false);
+        Assert.Contains("circular", analyzer.GetSemanticAnalysis(new ReferencingObject(a, DaxProperty.MeasureExpression)).Messages[0].Message);
+
+        b.Expression = "1";
+        analyzer.Analyze(new ReferencingObject(b, DaxProperty.MeasureExpression), true);
+        Assert.Empty(analyzer.ObjectMessages);
+
+        var query = analyzer.AnalyzeQuery("DEFINE FUNCTION F = (x) => G(x) FUNCTION G = (x) => F(x) EVALUATE {F(1)}");
+        Assert.Contains(query.Messages, m => m.Message == "A circular dependency was detected.");
     }
 
     [Fact]

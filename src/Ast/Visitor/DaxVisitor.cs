@@ -1290,6 +1290,12 @@ internal class DaxVisitor : DaxParserBaseVisitor<DaxBaseNode>
                     return new UdfDetails(null, null, queryScopedFunction);
                 }
 
+                if (udfStack.Any(udf => udf.UdfDeclarationNode == queryScopedFunction))
+                {
+                    error = ResolveError.Root(SemanticErrors.CircularDependency);
+                    return new UdfDetails(null, null, queryScopedFunction);
+                }
+
                 error = ResolveError.None;
                 return new UdfDetails(queryScopedFunction.Cst, null, queryScopedFunction);
             }
@@ -1307,14 +1313,14 @@ internal class DaxVisitor : DaxParserBaseVisitor<DaxBaseNode>
             if(udfObject == udf)
             {
                 error = ResolveError.Root(string.Format(SemanticErrors.CircularDependencySelf, udf.GetText()));
-                return null;
+                return new UdfDetails(null, udf, null);
             }
 
             // Check if the UDF is in the stack and it's referencing itself (both use the DaxParser.UdfDeclarationContext)
             if (udfStack.Any(udf => udf.FunctionName == functionName) || Settings.DependencyResolver.InitialObject?.TomObject == udf)
             {
                 error = ResolveError.Root(string.Format(SemanticErrors.CircularDependencyDetailed, udf.GetText(), udfObject.GetText()));
-                return null;
+                return new UdfDetails(null, udf, null);
             }
 
             error = ResolveError.None;
