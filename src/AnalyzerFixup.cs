@@ -354,12 +354,9 @@ public static class SemanticAnalyzerFixupExtension
 
         analyzer.Fixup(measure, (link, org) =>
         {
-            // The qualifier flag is cleared on every link of a referencing expression, not just on
-            // links to the renamed measure.
-            link.FullyQualified = link.FullyQualified && !alwaysRemoveQualifier;
-
             if (link.Object == measure)
             {
+                link.FullyQualified = link.FullyQualified && !alwaysRemoveQualifier;
                 if (org[0] == '[' || alwaysRemoveQualifier)
                 {
                     return QuoteColumnOrMeasure(newName);
@@ -435,11 +432,9 @@ public static class SemanticAnalyzerFixupExtension
     {
         analyzer.Fixup(function, (link, org) =>
         {
-            // Cleared on every link of each referencing expression, because function references
-            // are always written unqualified.
-            link.FullyQualified = false; //fully qualified function references are not allowed
             if (link.Object == function)
             {
+                link.FullyQualified = false; //fully qualified function references are not allowed
                 return newName;
             }
 
@@ -459,10 +454,9 @@ public static class SemanticAnalyzerFixupExtension
 
         analyzer.Fixup(kpi, (link, org) =>
         {
-            link.FullyQualified = link.FullyQualified && !alwaysRemoveQualifier;
-
             if (link.Object.Equals(kpi))
             {
+                link.FullyQualified = link.FullyQualified && !alwaysRemoveQualifier;
                 if (org[0] == '[' || alwaysRemoveQualifier)
                 {
                     return QuoteColumnOrMeasure("_" + newName + " " + kpiName);

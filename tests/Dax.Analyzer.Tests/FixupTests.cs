@@ -127,6 +127,30 @@ public class FixupTests
         AssertAllCurrent(analyzer);
     }
 
+    [Fact]
+    public void TableRenameAfterMeasureAndUdfRenamesStillRewritesQualifiedColumns()
+    {
+        var (model, sales, analyzer) = Analyzed(m => AddTwice(m, "Twice(COUNTROWS(Product)) + CALCULATE([Total], Product[Color] = \"Red\")"));
+        var total = sales.Measures["Total"];
+        var udf = model.Functions["Twice"];
+        var product = model.Tables["Product"];
+
+        total.Name = "Sales Value";
+        analyzer.Fixup(total, "Sales Value");
+        udf.Name = "Thrice";
+        analyzer.Fixup(udf, "Thrice");
+        analyzer.RenameUdf(udf);
+        product.Name = "Client";
+        analyzer.RenameTable(product, "Client");
+        analyzer.Fixup(product, "Client");
+        analyzer.UpdateTable(product);
+        analyzer.ReanalyzeQueued();
+
+        Assert.Equal("CALCULATE([Sales Value], Client[Color] = \"Red\")", sales.Measures["Red Total"].Expression);
+        Assert.Equal("Thrice(COUNTROWS(Client)) + CALCULATE([Sales Value], Client[Color] = \"Red\")", sales.Measures["T2"].Expression);
+        AssertAllCurrent(analyzer);
+    }
+
     [Theory]
     [InlineData(true, "[Sum]]x] + [Sum]]x] + Sales[Qty]")]
     [InlineData(false, "[Sum]]x] + Sales[Sum]]x] + Sales[Qty]")]
