@@ -59,5 +59,6 @@ public class AnalyzerSettings
       this.AllowCalculateShortcutMeasuresAndAggFunctions = source.AllowCalculateShortcutMeasuresAndAggFunctions;
       this.AllowTableNamedVariables = source.AllowTableNamedVariables;
       this.SkipCTCircularDependencyDetection = source.SkipCTCircularDependencyDetection;
+      this.ErrorSettings = source.ErrorSettings;
    }
 }

@@ -844,7 +844,8 @@ namespace Dax.Analyzer.Ast
 				AllowUDFs = settings.AllowUDFs,
 				AllowTableNamedVariables = settings.AllowTableNamedVariables,
 				MeasureSelectionObject = false,
-				ExpressionType = ExpressionType.Query
+				ExpressionType = ExpressionType.Query,
+				ErrorSettings = settings.ErrorSettings
 			};
 
 			var visitor = new Visitor.DaxVisitor(null, visitorSettings)
@@ -922,7 +923,8 @@ namespace Dax.Analyzer.Ast
 				AllowUDFs = settings.AllowUDFs,
 				AllowTableNamedVariables = settings.AllowTableNamedVariables,
 				MeasureSelectionObject = false,
-				ExpressionType = ExpressionType.Query
+				ExpressionType = ExpressionType.Query,
+				ErrorSettings = settings.ErrorSettings
 			};
 
 			var visitor = new Visitor.DaxVisitor(null, visitorSettings)
