@@ -42,7 +42,7 @@ namespace Dax.Analyzer.Ast
         /// <summary>
         /// Reading Result can trigger the expression visit.
         /// </summary>
-        public override DaxResult Result => ColumnExpression.Result;
+        public override DaxResult Result => ColumnExpression?.Result ?? DaxResult.UnknownScalar;
 
         public Table Table { get; private set; }
 
