@@ -156,9 +156,9 @@ internal static class ColumnOrMeasureHelper
 		if (visitor.Settings.ExpressionType == ExpressionType.DDL)
 		{
 			DdlObjectNode? ddlMeasure = visitor.GetDdlMeasure(objName);
-			// A DDL measure is used only when its table name matches exactly, with no case
-			// folding, and no column of the same name is in scope.
-			if (ddlMeasure is not null && ddlMeasure.TableName == tableName && visitor.EvaluationContext.HasColumn(tableName, objName, out var _) == false)
+			// A DDL measure is used only when its table name matches, ignoring case, and no
+			// column of the same name is in scope.
+			if (ddlMeasure is not null && tableName.EqualsI(ddlMeasure.TableName) && visitor.EvaluationContext.HasColumn(tableName, objName, out var _) == false)
 			{
 				// Meeting a DDL measure that is already being visited means the definition refers
 				// back to itself, so report a cycle instead of recursing.
