@@ -495,7 +495,7 @@ namespace Dax.Analyzer.Ast
 			// Only reached when the table is not in the model, so the earlier check guarantees a
 			// table defined in this query exists; reading its Expression may visit that table's
 			// expression on demand.
-			if (!modelTableExists && this.Visitor.GetDdlTable(this.TableName).Expression.Result.Columns.Any(c => c.Name.EqualsI(this.Name)))
+			if (!modelTableExists && this.Visitor.GetDdlTable(this.TableName).Result.Columns.Any(c => c.Name.EqualsI(this.Name)))
 			{
 				this.Visitor.SemanticError(SemanticErrors.SameNameMeasureAsColumnDdl, context.objName.StartIndex, context.objName.StopIndex, this.Name, this.TableName);
 				return;
