@@ -38,9 +38,9 @@ internal static class DaxRewriter
             ArgIndex = 0
         };
         keepFilters.EvaluationContext = new EvaluationContext(keepFilters, null, null);
-        // The predicate is evaluated inside FILTER's iteration, so the inner table node needs a
-        // row context over its column.
-        keepFilters.EvaluationContext.Add(RowContext.CreateFor.Iteration(keepFilters.Result, keepFilters));
+        // The predicate is evaluated inside FILTER's iteration, so it needs a row context over
+        // the inner table node's column.
+        scalarPredicate.EvaluationContext.Add(RowContext.CreateFor.Iteration(keepFilters.Result, keepFilters));
 
         // Args is set to null first and filled only now, because keepFilters needs filterFun as
         // its parent.
