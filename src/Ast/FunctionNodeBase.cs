@@ -52,7 +52,7 @@ namespace Dax.Analyzer.Ast
     /// </summary>
     internal bool ValidateArg(int argIndex, ArgType argType)
     {
-      if (argIndex >= ArgCount) return true;
+      if (argIndex >= ArgCount) return false;
       if (Args[argIndex] is UnknownNode) return false;
       var expected = FunctionHelper.ValidateArgType(Visitor, Args[argIndex], argType);
       if (expected != null)
