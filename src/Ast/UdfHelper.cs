@@ -132,8 +132,8 @@ namespace Dax.Analyzer.Ast
                 // for the description.
                 var tokenList = AstHelper.Tokenize(udf.Expression, DaxLocale.US, true);
                 var metadata = GetMetadata(udf.Name, tree, tokenList);
-                // The model description is used only when the metadata has no description.
-                if(string.IsNullOrEmpty(metadata.Description)) metadata.Description = udf.Description;
+                // The model description is used only when the metadata has no description of its own.
+                if((string.IsNullOrEmpty(metadata.Description) || metadata.Description == UdfDescription) && !string.IsNullOrEmpty(udf.Description)) metadata.Description = udf.Description;
                 return metadata;
 
             }
