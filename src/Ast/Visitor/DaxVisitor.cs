@@ -1317,9 +1317,9 @@ internal class DaxVisitor : DaxParserBaseVisitor<DaxBaseNode>
             }
 
             // Check if the UDF is in the stack and it's referencing itself (both use the DaxParser.UdfDeclarationContext)
-            if (udfStack.Any(udf => udf.FunctionName == functionName) || Settings.DependencyResolver.InitialObject?.TomObject == udf)
+            if (udfStack.Any(udf => DaxObjectNameComparison.EqualsI(udf.FunctionName, functionName)) || Settings.DependencyResolver.InitialObject?.TomObject == udf)
             {
-                error = ResolveError.Root(string.Format(SemanticErrors.CircularDependencyDetailed, udf.GetText(), udfObject.GetText()));
+                error = ResolveError.Root(string.Format(SemanticErrors.CircularDependencyDetailed, udf.GetText(), udfObject?.GetText() ?? udfStack.Peek().FunctionName));
                 return new UdfDetails(null, udf, null);
             }
 
