@@ -179,7 +179,7 @@ namespace Dax.Analyzer
             }
 
             // ------- Reference found in circular chain -------
-            if(CircularCheckStack.Contains(obj) || CircularDependencyDetected)
+            if(CircularCheckStack.Contains(obj))
             {
                 message = string.Format(SemanticErrors.CircularDependencyDetailed, topObj.ToString(), obj.ToString());
                 CircularDependencyDetected = true;

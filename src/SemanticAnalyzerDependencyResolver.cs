@@ -29,8 +29,7 @@ namespace Dax.Analyzer
         /// </summary>
         private Stack<ReferencableObject> CircularCheckStack = new Stack<ReferencableObject>();
         /// <summary>
-        /// Set whenever a cycle is found and cleared by each BeforeAnalyze. While it is set, any
-        /// object that is not cached and not on top of the stack is reported as circular too.
+        /// Set whenever a cycle is found and cleared by each BeforeAnalyze.
         /// </summary>
         bool CircularDependencyDetected;
         /// <summary>
@@ -149,7 +148,7 @@ namespace Dax.Analyzer
             }
 
             // Check if the stack contains the object.  If it does, we have already detected a circular dependency
-            if (CircularCheckStack.Contains(obj) || CircularDependencyDetected)
+            if (CircularCheckStack.Contains(obj))
             {
                 // The message pairs the top of the stack with obj. Every object still on the stack
                 // gets the same message cached, so each one reports the cycle when its own
