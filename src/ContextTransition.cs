@@ -154,7 +154,7 @@ public class ContextTransition : AbstractContext
     {
         // Add is called on every table before All evaluates its result, so every table is
         // registered. The method returns early only when all of them were already present.
-        if (tables.All(t => !activatedTables.Add(t)))
+        if (tables.Select(t => activatedTables.Add(t)).ToList().All(added => !added))
         {
             return;
         }
