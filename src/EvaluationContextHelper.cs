@@ -279,8 +279,8 @@ public static class EvaluationContextHelper
     }
 
     /// <summary>
-    /// Unlike the column overload, an empty table set returns false, and clearing every table
-    /// inside the loop also returns false.
+    /// Unlike the column overload, an empty table set returns false. Clearing every table inside
+    /// the loop returns true.
     /// </summary>
     internal static bool AreFiltersRemoved(this IEnumerable<AbstractContext> contextStack, IEnumerable<Microsoft.AnalysisServices.Tabular.Table> tables)
     {
@@ -294,7 +294,7 @@ public static class EvaluationContextHelper
                 // Both strong and weak table removals take a table out of the remaining set.
                 remainingTables.RemoveWhere(t => fc.TableFilterRemovals.ContainsKey(t) || fc.TableFiltersRemovalsWeak.Contains(t));
                 if (remainingTables.Count == 0)
-                    return false;
+                    return true;
                 continue;
             }
             if (context is RowContext rowContext && remainingTables.Overlaps(rowContext.Iterator.LineageTables))
