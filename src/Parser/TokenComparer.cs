@@ -43,18 +43,18 @@ namespace Dax.Analyzer.Parser
 
     /// <summary>
     /// Shifts bounds by channel: tokens on channels 1 and 2 start one character later, and other
-    /// probes gain one character at the end.
+    /// tokens gain one character at the end.
     /// </summary>
     internal class TokenOverlapComparer : IComparer<IToken>
     {
         public int Compare(IToken x, IToken y)
         {
             int xStart = x.StartIndex + ((x.Channel == 1 || x.Channel == 2) ? 1 : 0);
-            int xEnd = x.StopIndex;
-            int yStart = y.StartIndex + ((y.Channel == 1 || y.Channel == 2) ? 1 : 0);
             // A probe at the offset just after a default-channel token still matches it, for
             // example stop 9 matches offset 10.
-            int yEnd = y.StopIndex + ((y.Channel == 1 || y.Channel == 2) ? 0 : 1);
+            int xEnd = x.StopIndex + ((x.Channel == 1 || x.Channel == 2) ? 0 : 1);
+            int yStart = y.StartIndex + ((y.Channel == 1 || y.Channel == 2) ? 1 : 0);
+            int yEnd = y.StopIndex;
 
             // Check if there's overlap
             if (xStart >= yStart && xStart <= yEnd && xStart <= xEnd)
