@@ -275,12 +275,13 @@ public class ReferencingObject
     }
 
     /// <summary>
-    /// Two wrappers are equal only when they point at the very same TOM instance and the same
-    /// property. Several kinds share a TomObject, such as the three KPI kinds, so DaxProperty must
+    /// Two wrappers are equal only when they have the same Owner, point at the very same TOM instance
+    /// and the same property. Several kinds share a TomObject, such as the three KPI kinds, so DaxProperty must
     /// be part of the comparison.
     /// </summary>
     public override bool Equals(object obj) 
         => obj is ReferencingObject tomExpr && Object.ReferenceEquals(this.TomObject, tomExpr.TomObject)
+            && Object.ReferenceEquals(this.Owner, tomExpr.Owner)
             && this.DaxProperty == tomExpr.DaxProperty;
 
     /// <summary>
