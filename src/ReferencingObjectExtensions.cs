@@ -92,8 +92,8 @@ public static class ReferencingObjectExtensions
     }
 
     /// <summary>
-    /// Any type that is not a KPI part, including one with no matching property, falls back to
-    /// MeasureExpression.
+    /// A measure format string maps to MeasureFormatStringExpression. Any other type that is not a KPI
+    /// part, including one with no matching property, falls back to MeasureExpression.
     /// </summary>
     public static DaxProperty FromReferencable(this ReferencableObjectType type)
         => type switch
@@ -101,6 +101,7 @@ public static class ReferencingObjectExtensions
             ReferencableObjectType.KpiGoal => DaxProperty.KpiTargetExpression,
             ReferencableObjectType.KpiStatus => DaxProperty.KpiStatusExpression,
             ReferencableObjectType.KpiTrend => DaxProperty.KpiTrendExpression,
+            ReferencableObjectType.FormatStringExpression => DaxProperty.MeasureFormatStringExpression,
             _ => DaxProperty.MeasureExpression
         };
 }
