@@ -570,17 +570,17 @@ namespace Dax.Analyzer
                 return;
             }
 
-            // The set is cleared because it now switches role from "already queued" to "already
-            // reanalyzed in this pass"; without clearing, every queued item would be skipped by
-            // the Add check below.
+            // The set is cleared so objects queued during this pass can be queued again; a
+            // separate set tracks the objects already reanalyzed in this pass.
             reanalyzed.Clear();
+            var analyzedThisPass = new HashSet<ReferencingObject>();
             // Analyze can queue more objects (via UpdateColumn for calculated columns), and the
             // loop keeps draining until the queue is empty.
             while (reanalyzeQueue.Count > 0)
             {
                 var refObj = reanalyzeQueue.Dequeue();
                 // An object queued again during this pass is analyzed only once.
-                if (!reanalyzed.Add(refObj))
+                if (!analyzedThisPass.Add(refObj))
                 {
                     continue;
                 }
