@@ -357,11 +357,10 @@ internal static class DaxEmitter
         private void WriteBinary(DaxBinary binary)
         {
             var rank = DaxPrecedence.Of(binary.Op);
-            var rightAssociative = binary.Op == BinaryOperator.Power;
-
-            WriteExpression(binary.Left, rightAssociative ? rank + 1 : rank);
+            // DAX evaluates every binary operator, exponentiation included, left to right.
+            WriteExpression(binary.Left, rank);
             text.Append(' ').Append(DaxPrecedence.Symbol(binary.Op)).Append(' ');
-            WriteExpression(binary.Right, rightAssociative ? rank : rank + 1);
+            WriteExpression(binary.Right, rank + 1);
         }
 
         private static bool StartsWithUnsignedNumber(DaxExpression operand)
