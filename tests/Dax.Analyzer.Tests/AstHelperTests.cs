@@ -21,6 +21,7 @@ public class AstHelperTests
             "query" => AstHelper.BuildQuery(model, dax),
             "udf" => AstHelper.BuildUdf(model, dax),
             "parse" => AstHelper.Parse(model, dax, ExpressionType.Object, sales),
+            "ddl" => AstHelper.Parse(model, dax, ExpressionType.DDL),
             _ => AstHelper.ParseAuto(model, dax, ExpressionType.Object, sales),
         };
         return (analysis.Messages ?? messages).Where(m => m.Type == MessageType.Error).Select(m => m.Message).ToList();
@@ -49,6 +50,8 @@ public class AstHelperTests
     [InlineData("udf", "(x : SCALAR VAL) => x + 1")]
     [InlineData("parse", "SUMX(Sales, Sales[Qty] * Sales[Amount])")]
     [InlineData("auto", "IF([Total] > 1.5, 2, 3)")]
+    [InlineData("ddl", "TABLE T = \nMEASURE T[X] = 1")]
+    [InlineData("ddl", "MEASURE Sales[X] = 1\nMEASURE Sales[Y] = sales[X]")]
     public void ValidDaxGivesNoError(string kind, string dax) => Assert.Empty(Errors(kind, dax));
 
     public static TheoryData<string, string, string> Faults => new()

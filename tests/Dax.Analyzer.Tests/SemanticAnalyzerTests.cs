@@ -147,6 +147,9 @@ public class SemanticAnalyzerTests
         var udf = model.Functions[0];
         analyzer.Analyze(new ReferencingObject(udf));
         Assert.Equal("AddOne", analyzer.GetUdfMetadata("addone").Name);
+        udf.Description = "Adds one";
+        analyzer.FullSemanticAnalysis(true);
+        Assert.Equal("Adds one", udf.GetMetadata(analyzer).Description);
 
         udf.Expression = "(x : NUMERIC) => x +";
         Assert.True(analyzer.Analyze(new ReferencingObject(udf), true).HasError);
@@ -190,6 +193,20 @@ public class SemanticAnalyzerTests
 
         var query = analyzer.AnalyzeQuery("DEFINE FUNCTION F = (x) => G(x) FUNCTION G = (x) => F(x) EVALUATE {F(1)}");
         Assert.Contains(query.Messages, m => m.Message == "A circular dependency was detected.");
+
+        // Model functions that call each other by names in other letter case.
+        model.Functions.Add(new Function { Name = "FA", Expression = "(x) => fb(x)" });
+        model.Functions.Add(new Function { Name = "FB", Expression = "(x) => fa(x)" });
+        analyzer.AllowUDFs = true;
+        Assert.Contains("circular", Assert.Single(analyzer.AnalyzeQuery("EVALUATE {FA(1)}").Messages).Message);
+
+        // A cycle under one reference leaves the next, acyclic, reference of the same formula alone.
+        var sales = model.Tables["Sales"];
+        foreach (var (name, dax) in new[] { ("CA", "Sales[CB] + 1"), ("CB", "Sales[CA] + 1"), ("CC", "Sales[CA] + Sales[CD]"), ("CD", "Sales[Qty] + 1"), ("CX", "Sales[CC]") })
+            sales.Columns.Add(new CalculatedColumn { Name = name, Expression = dax });
+        analyzer.Analyze(new ReferencingObject((CalculatedColumn)sales.Columns["CX"]));
+        Assert.DoesNotContain(analyzer.ObjectMessages, m => m.Message.Contains("[CD]"));
+        Assert.DoesNotContain(AstHelper.BuildMeasure(model, sales, "SUM(Sales[CX])").Messages, m => m.Message.Contains("[CD]"));
     }
 
     [Fact]
@@ -238,12 +255,18 @@ public class SemanticAnalyzerTests
 
         // Without AllowUDFs a query FUNCTION is only warned about.
         Assert.Equal(MessageType.Warning, Assert.Single(new SemanticAnalyzer(ExampleModel.Create()).AnalyzeQuery(query).Messages).Type);
+
+        // The analyzer's error settings reach the query.
+        var quiet = new SemanticAnalyzer(ExampleModel.Create());
+        quiet.ErrorSettings = quiet.ErrorSettings with { ShowWarningUnusedVariable = false };
+        Assert.Empty(quiet.AnalyzeQuery("EVALUATE VAR x = 1 RETURN {2}").Messages);
     }
 
     [Theory]
     [InlineData("DEFINE MEASURE Sales[Bad] = SUM(Sales[Nope]) EVALUATE ROW(\"x\", [Bad])", "Column [Nope] cannot be found on table 'Sales'.")]
     [InlineData("EVALUATE Sales ORDER BY Sales[Amount] START AT 1, 2", "The number of expressions specified in the START AT clause cannot be greater")]
     [InlineData("EVALUATE 1", "The expression specified in the query is not a valid table expression.")]
+    [InlineData("DEFINE COLUMN Sales[A] = Sales[A] + 1 EVALUATE Sales", "A circular dependency was detected.")]
     public void AnalyzeQuery_WrongQuery_GivesItsMessage(string query, string message)
     {
         var analysis = new SemanticAnalyzer(ExampleModel.Create()).AnalyzeQuery(query);
