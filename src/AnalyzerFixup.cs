@@ -155,7 +155,7 @@ public static class SemanticAnalyzerFixupExtension
 
         analyzer.Fixup(table, (link, org) =>
         {
-            // replace unqualified table reference, potentially not a table reference -> ok (Issue #256)
+            // replace unqualified table reference, potentially not a table reference -> ok
             if (!link.FullyQualified && link.Object == table)
             {
                 // An unqualified reference that was authored quoted stays quoted, even when the
@@ -181,7 +181,7 @@ public static class SemanticAnalyzerFixupExtension
                 }
             }
 
-            // replace fully qualified measures with unqualified measures, because they are not allowed with fully qualified name (#315) 
+            // replace fully qualified measures with unqualified measures, because they are not allowed with fully qualified name
             // fix measure qualifier reference where base table changed if fixQualifier is true
             if (link.FullyQualified)
             {

@@ -551,7 +551,7 @@ namespace Dax.Analyzer
                 var calculatedColumns = context.Columns.Select(c => c.TomColumn).OfType<CalculatedColumn>();
                 foreach(var calcColumn in calculatedColumns)
                 {
-                    // Issue #9 - Always resolve a calculated column in context transition
+                    // Always resolve a calculated column in context transition
                     // Also resolve columns with a non-active, non-unique lineage table (this is required as the column is not part of the selection-set if the calculated table is part of the context)
                     if(context.LineageTables.Contains(calcColumn.Table) && IsTableUniqueDelegate(calcColumn.Table))
                         continue;
