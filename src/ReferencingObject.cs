@@ -110,7 +110,7 @@ public class ReferencingObject
             DaxProperty.KpiTargetExpression => (TomObject as KPI)?.TargetExpression,
             DaxProperty.KpiTrendExpression => (TomObject as KPI)?.TrendExpression,
             DaxProperty.RoleFilterExpression => (TomObject as TablePermission)?.FilterExpression,
-            DaxProperty.CalculationItemExpression => (Owner as CalculationItem)?.Expression as string,
+            DaxProperty.CalculationItemExpression => (Owner as CalculationItem)?.Expression,
             DaxProperty.CalculationItemFormatStringExpression => (TomObject as FormatStringDefinition)?.Expression,
             DaxProperty.CalculatedTableExpression => (TomObject as CalculatedPartitionSource)?.Expression,
             DaxProperty.CalculatedColumnExpression => (TomObject as CalculatedColumn)?.Expression,

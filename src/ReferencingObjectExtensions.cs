@@ -24,7 +24,7 @@ public static class ReferencingObjectExtensions
             Measure measure => obj.DaxProperty == DaxProperty.MeasureFormatStringExpression
                 ? new ReferencableObject(measure, ReferenceType.MeasureFormatString)
                 : measure,
-            CalculatedPartitionSource cps => (cps as PartitionSource).Partition.Table,
+            CalculatedPartitionSource cps => cps.Partition.Table,
             KPI kpi => new ReferencableObject(kpi, (KpiProperty)obj.DaxProperty),
             Column or Function => obj.TomObject,
             _ => null
@@ -36,7 +36,7 @@ public static class ReferencingObjectExtensions
     public static ReferencingObject AsReferencing(this ReferencableObject obj) =>
         obj.Object switch
         {
-            Measure measure => new ReferencingObject(measure, (obj as ReferencableObject).Type.FromReferencable()),
+            Measure measure => new ReferencingObject(measure, obj.Type.FromReferencable()),
             Table table => new ReferencingObject(table, DaxProperty.CalculatedTableExpression),
             CalculatedColumn cc => new ReferencingObject(cc),
             Function func => new ReferencingObject(func),

@@ -40,7 +40,7 @@ public class RowContext : AbstractContext
         /// column itself named as a column.
         /// </summary>
         public static RowContext CalculatedColumn(CalculatedColumn column)
-            => Iteration(DaxResult.TableFactory.Table(((Column)column).Table, new Column[] { column }), null);
+            => Iteration(DaxResult.TableFactory.Table(column.Table, new Column[] { column }), null);
         /// <summary>
         /// The iterator is the node's result at the time of the call, so later changes to Result
         /// are not picked up.

@@ -1125,7 +1125,7 @@ namespace Dax.Analyzer
         /// <summary>
         /// Gets the progress as a fraction of the total object count.
         /// </summary>
-        public float Progress => (float)ObjectsAnalyzed / (float)Math.Max(TotalObjectCount, 1);
+        public float Progress => (float)ObjectsAnalyzed / Math.Max(TotalObjectCount, 1);
 
         /// <summary>
         /// Gets a value indicating whether analysis is in progress.

@@ -274,14 +274,14 @@ namespace Dax.Analyzer
                     error = ResolveError.Root(refErr);
             }
 
-            return new DaxColumn(calculatedColumn, ((Column)calculatedColumn).DataType);
+            return new DaxColumn(calculatedColumn, calculatedColumn.DataType);
         }
 
         private DaxColumn ResolveCalculatedTableColumnReference(CalculatedTableColumn ctc, out ResolveError error)
         {
             // Cycles are tracked on the owning calculated table, since the column is produced by
             // the table's expression.
-            var calcTable = ((Column)ctc).Table;
+            var calcTable = ctc.Table;
 
             if (CheckForCircularDependencies(calcTable, out error))
                 return UnknownColumn(ctc);

@@ -77,7 +77,6 @@ namespace Dax.Analyzer.Ast
 			// A null input is treated as empty, which yields an empty token list.
 			dax ??= string.Empty;
 			var lexer = new DaxLexer(new DaxCharStream(dax), locale);
-			var tokenStream = new BufferedTokenStream(lexer);
 			lexer.RemoveErrorListeners();
 			var tokens = new List<IToken>(
 				includeHidden ? Math.Min(dax.Length / 3, 32) : Math.Min(dax.Length / 4, 16));

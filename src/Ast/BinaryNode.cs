@@ -300,7 +300,7 @@ public class BinaryNode : DaxNode<DaxParser.BinaryExprContext>
 
     internal override void Accept(DaxVisitor visitor, DaxParser.BinaryExprContext context)
     {
-        Left = (DaxBaseNode)visitor.Visit(context.left);
+        Left = visitor.Visit(context.left);
         OperatorToken = context.op.Type;
         Operator = BinaryNodeHelper.FromToken(context.op.Type);
 
@@ -315,7 +315,7 @@ public class BinaryNode : DaxNode<DaxParser.BinaryExprContext>
         }
         else
         {
-            Right = (DaxBaseNode)visitor.Visit(rhsExpr);
+            Right = visitor.Visit(rhsExpr);
         }
         visitor.Assert_IsScalar(Left.Result, context.left);
         // rhsExpr may be null here, when the right operand was missing.

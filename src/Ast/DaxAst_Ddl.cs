@@ -602,7 +602,7 @@ namespace Dax.Analyzer.Ast
 		/// </summary>
 		private void AcceptExpressionProperty(string propertyName, DaxP.ExprContext context)
 		{
-			var node = this.AcceptAny<DaxBaseNode>(propertyName, context);
+			this.AcceptAny<DaxBaseNode>(propertyName, context);
 		}
 
 		private void AcceptIntegerProperty(string propertyName, DaxP.LiteralContext context)

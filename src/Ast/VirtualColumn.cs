@@ -65,7 +65,7 @@ namespace Dax.Analyzer.Ast
             // The model table wins when both are set; returns null only when neither is present.
             return queryScopedTableObject.Table == null
                 ? (queryScopedTableObject.TableDeclaration == null
-                    ? (VirtualTable?)null
+                    ? null
                     : new VirtualTable(queryScopedTableObject.TableDeclaration))
                 : new VirtualTable(queryScopedTableObject.Table);
         }
