@@ -124,7 +124,7 @@ namespace Dax.Analyzer
 			Text = antlrToken.Text;
 			// Channels 1 and 2 both count as hidden; tokens on any other channel are visible, so
 			// they take part in Prev, Next and parsing.
-			CommentOrWhitespace = antlrToken.Channel == 2 || antlrToken.Channel == 1;
+			CommentOrWhitespace = antlrToken.Channel == DaxLexer.COMMENTS_CHANNEL || antlrToken.Channel == TokenChannel.Hidden;
 			// The list is kept by reference, not copied, so tokens added to it later are still
 			// found by Next.
 			Collection = collection;

@@ -124,14 +124,14 @@ public static class UserContextColumnRules
         var database = column.Model?.Database;
         // When the database is unknown, the level check is skipped and the general message is
         // used. Level 1705 is the threshold used here.
-        if (database is null || database.CompatibilityLevel >= 1705)
+        if (database is null || database.CompatibilityLevel >= ClHelper.UserContextCalculatedColumns)
         {
             return SemanticErrors.DirectLakeCalcColumnRequiresUserContext;
         }
 
         return string.Format(
             SemanticErrors.DirectLakeCalcColumnRequiresUserContextCompatibilityLevel,
-            1705,
+            ClHelper.UserContextCalculatedColumns,
             database.CompatibilityLevel);
     }
 }

@@ -1,4 +1,5 @@
 using Antlr4.Runtime;
+using Dax.Analyzer.Internal;
 using System.Collections.Generic;
 
 namespace Dax.Analyzer.Parser
@@ -49,11 +50,11 @@ namespace Dax.Analyzer.Parser
     {
         public int Compare(IToken x, IToken y)
         {
-            int xStart = x.StartIndex + ((x.Channel == 1 || x.Channel == 2) ? 1 : 0);
+            int xStart = x.StartIndex + ((x.Channel == TokenChannel.Hidden || x.Channel == DaxLexer.COMMENTS_CHANNEL) ? 1 : 0);
             // A probe at the offset just after a default-channel token still matches it, for
             // example stop 9 matches offset 10.
-            int xEnd = x.StopIndex + ((x.Channel == 1 || x.Channel == 2) ? 0 : 1);
-            int yStart = y.StartIndex + ((y.Channel == 1 || y.Channel == 2) ? 1 : 0);
+            int xEnd = x.StopIndex + ((x.Channel == TokenChannel.Hidden || x.Channel == DaxLexer.COMMENTS_CHANNEL) ? 0 : 1);
+            int yStart = y.StartIndex + ((y.Channel == TokenChannel.Hidden || y.Channel == DaxLexer.COMMENTS_CHANNEL) ? 1 : 0);
             int yEnd = y.StopIndex;
 
             // Check if there's overlap

@@ -13,7 +13,7 @@ namespace Dax.Analyzer.Ast.Visitor
         public static bool TryGetCalendar(this DaxVisitor visitor, string calendarName, out DaxCalendar calendar)
         {
             // NOTE: Calendar (Named Calendars) were introduced in 1701. Should never get here for any older model.
-            if (visitor.Model.Database is { CompatibilityLevel: < 1701 })
+            if (visitor.Model.Database is { CompatibilityLevel: < ClHelper.Calendars })
             {
                 calendar = null;
                 return false;
