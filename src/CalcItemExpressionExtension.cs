@@ -4,7 +4,7 @@ namespace Dax.Analyzer;
 
 internal static class CalcItemExpressionExtension {
     /// <summary>
-    /// Any value other than Expression maps to the format string property.
+    /// Any value other than Calculation maps to the format string property.
     /// </summary>
     public static DaxProperty ToDaxProperty(this CalcItemExpression value) {
         return value switch {

@@ -377,8 +377,8 @@ namespace Dax.Analyzer.Ast
 				if (table.Columns.ContainsName(this.Name))
 				{
 					// An existing model column may be replaced only when overwriting is allowed
-					// and that column is the row-number column; any other clash is an error.
-					if (this.Visitor.Settings.PreventDdlOverwrite || table.Columns[this.Name].Type != ColumnType.RowNumber)
+					// and that column is a calculated column; any other clash is an error.
+					if (this.Visitor.Settings.PreventDdlOverwrite || table.Columns[this.Name].Type != ColumnType.Calculated)
 					{
 						this.Visitor.SemanticError(SemanticErrors.SameNameColumn, tn, this.Name, this.TableName);
 						return;

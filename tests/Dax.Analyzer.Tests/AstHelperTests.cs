@@ -52,6 +52,7 @@ public class AstHelperTests
     [InlineData("auto", "IF([Total] > 1.5, 2, 3)")]
     [InlineData("ddl", "TABLE T = \nMEASURE T[X] = 1")]
     [InlineData("ddl", "MEASURE Sales[X] = 1\nMEASURE Sales[Y] = sales[X]")]
+    [InlineData("ddl", "COLUMN Sales[Price] = Sales[Amount] * 2")]
     public void ValidDaxGivesNoError(string kind, string dax) => Assert.Empty(Errors(kind, dax));
 
     public static TheoryData<string, string, string> Faults => new()
